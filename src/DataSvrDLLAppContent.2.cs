@@ -1,5 +1,5 @@
-using LANRAVEXLocalization.Properties;
-using LANRAVEXUtils;
+using AOLLocalization.Properties;
+using AOLUtils;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -33,7 +33,7 @@ namespace WelveNex
 
                 // Nothing is backfilled when CIMIO is disabled, or when the shared trend buffer is
                 // already full.
-                if (LANRAVEXUtils.AppContentBase.m_DisableCimio != 0)
+                if (AOLUtils.AppContentBase.m_DisableCimio != 0)
                     goto ExitRoutine;                // Disable CIMIO
                 if (AppContentBase.m_CurrentTrendCount >= AppContentBase.m_NumDataPoints)
                     goto ExitRoutine;
@@ -480,7 +480,7 @@ namespace WelveNex
             lstMessage = new List<string>();
             try
             {
-                if (LANRAVEXUtils.AppContentBase.m_DisableCimio != 0) // Disable CIMIO
+                if (AOLUtils.AppContentBase.m_DisableCimio != 0) // Disable CIMIO
                 {
                     m_SSDRD_PDBackupStatus = PDBackupStatusEnum.CIMIONotNeeded;
                     m_SSDWR_PDBackupStatus = PDBackupStatusEnum.CIMIONotNeeded;
@@ -643,7 +643,7 @@ namespace WelveNex
         /// <summary>
         /// Runs under m_SigDicLockObj so the signal dictionary cannot change during the scan. This
         /// check also sets each signal's DcsFlag as a side effect: source flags D and B mean DCS,
-        /// and anything else means LANRAVEX. LANRAVEX signals are written out and DCS signals are
+        /// and anything else means AOL. AOL signals are written out and DCS signals are
         /// read in. Having no signals makes both statuses invalid.
         /// </summary>
         public static string CheckPDBackupReadinessForSIGRDSIGWR(out List<string> lstMessage)
@@ -664,7 +664,7 @@ namespace WelveNex
                     }
                     else
                     {
-                        foreach (LANRAVEXSignal sig in m_dicSigTIDSignal.Values)
+                        foreach (AOLSignal sig in m_dicSigTIDSignal.Values)
                         {
                             tagIn = AppContentBase.m_dicTIDTagInSsd[sig.TID.ToString()];
                             // A single string-type signal ends the whole check with an error, and
@@ -682,9 +682,9 @@ namespace WelveNex
                                 }
                                 else
                                 {
-                                    sig.DcsFlag = (short)SignalCategory.LANRAVEX;
+                                    sig.DcsFlag = (short)SignalCategory.AOL;
                                 }
-                                if (sig.DcsFlag == (short)SignalCategory.LANRAVEX)
+                                if (sig.DcsFlag == (short)SignalCategory.AOL)
                                 {
                                     if (tagIn.ReadyToBackup == false)
                                     {

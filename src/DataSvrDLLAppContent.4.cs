@@ -4,9 +4,9 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using LANRAVEXUtils;
-using LANRAVEXServiceDLL;
-using LANRAVEXLocalization.Properties;
+using AOLUtils;
+using AOLServiceDLL;
+using AOLLocalization.Properties;
 
 namespace WelveNex
 {
@@ -51,8 +51,8 @@ namespace WelveNex
 
                 // The folder name carries a time suffix, so each run uses its own client folder.
                 // The same name is passed to the consistency check and removed during cleanup.
-                sFullName = "ClientFolder" + LANRAVEXTime.TimeAsFileFolderNameSuffix();
-                folderNameToDelete = Path.Combine(m_LANRAVEXSysWorkDirTop, sFullName);
+                sFullName = "ClientFolder" + AOLTime.TimeAsFileFolderNameSuffix();
+                folderNameToDelete = Path.Combine(m_AOLSysWorkDirTop, sFullName);
                 fileNameToDelete = Path.Combine(ProjectTopDir, FileNames.TempConfigDataFileName);
                 var logFileNameToDelete = Path.Combine(ProjectTopDir, FileNames.TempConfigLogFileName);
 
@@ -107,7 +107,7 @@ namespace WelveNex
 
                 // The client timestamp is reset just before the consistency check runs against the
                 // fresh copy.
-                LANRAVEXSystemHelper.ResetCfgClientTimeStamp(-1d);
+                AOLSystemHelper.ResetCfgClientTimeStamp(-1d);
 
                 // The check adds its messages to listRes and returns one error count per category
                 // in nErrors. A non-empty return value means the check itself could not run. That
@@ -237,7 +237,7 @@ namespace WelveNex
             // time.
             if (bPreScanFailed)
             {
-                m_PreScanConsistencyCheckTime = LANRAVEXTime.LANRAVEXTimeStamp();
+                m_PreScanConsistencyCheckTime = AOLTime.AOLTimeStamp();
                 m_PreScanConsistencyCheckFailed = true;
             }
             else
@@ -572,7 +572,7 @@ namespace WelveNex
                 sa[ir] = string.Join("\t", os);
                 ir += 1;
                 os[0] = Resources.TimeOfThisReport;
-                os[1] = LANRAVEXTime.LANRAVEXTimeStamp();
+                os[1] = AOLTime.AOLTimeStamp();
                 os[2] = "";
                 sa[ir] = string.Join("\t", os);
                 ir += 1;
@@ -906,8 +906,8 @@ namespace WelveNex
                     {
                         os[7] = " ";
                     }
-                    os[8] = LANRAVEXLists.I2S(LANRAVEXConstListEnum.ssType, oTagCVTB.SSType);
-                    os[9] = LANRAVEXLists.I2S(LANRAVEXConstListEnum.ssMethod, oTagCVTB.SSMethod);
+                    os[8] = AOLLists.I2S(AOLConstListEnum.ssType, oTagCVTB.SSType);
+                    os[9] = AOLLists.I2S(AOLConstListEnum.ssMethod, oTagCVTB.SSMethod);
                     os[10] = oTagCVTB.Description;
                     if (oTagCVTB.Excluded)
                     {

@@ -1,7 +1,7 @@
-using LANRAVEXLocalization;
-using LANRAVEXLocalization.Properties;
-using LANRAVEXServiceDLL;
-using LANRAVEXUtils;
+using AOLLocalization;
+using AOLLocalization.Properties;
+using AOLServiceDLL;
+using AOLUtils;
 using Microsoft.VisualBasic;
 using System;
 using System.Collections.Generic;
@@ -296,8 +296,8 @@ namespace WelveNex
                 if (!string.IsNullOrEmpty(sRet)) { goto loop_exit; }
                 // Files using the obsolete delimiter are converted to semicolons so FileTo2Arrays
                 // sees one format.
-                if (sContent.IndexOf(LANRAVEXConstants.ObsoleteDelimiter) >= 0)
-                { sContent = sContent.Replace(LANRAVEXConstants.ObsoleteDelimiter, LANRAVEXConstants.StringSemicolon); }
+                if (sContent.IndexOf(AOLConstants.ObsoleteDelimiter) >= 0)
+                { sContent = sContent.Replace(AOLConstants.ObsoleteDelimiter, AOLConstants.StringSemicolon); }
 
                 sRet = FileFolderUtils.FileTo2Arrays(sContent, true, out count, out arrTIDs, out arrValue);
                 if (!string.IsNullOrEmpty(sRet)) { goto loop_exit; }
@@ -431,7 +431,7 @@ namespace WelveNex
                 }
                 // sMisc holds one IsValueSet flag per TID ("True" or "False"), joined with
                 // semicolons in arrTID order.
-                sMisc = string.Join(LANRAVEXConstants.StringSemicolon, arrMisc);
+                sMisc = string.Join(AOLConstants.StringSemicolon, arrMisc);
             }
             catch (Exception e)
             {

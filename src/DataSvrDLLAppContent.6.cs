@@ -11,7 +11,7 @@ using System.Threading;
 using AOLUtils;
 using AOLLocalization.Properties;
 
-using AspenTech.AO.DUtils;
+using BelneLia.AO.DUtils;
 #endregion
 
 namespace WelveNex
@@ -169,7 +169,7 @@ namespace WelveNex
                 // and status 0.
                 if (m_ListStarted || m_DisableCimio != 0)
                     goto LError;
-                AspenTech.AO.DUtils.Lstio.apo_lstio(
+                BelneLia.AO.DUtils.Lstio.apo_lstio(
                     1,
                     0,
                     0,

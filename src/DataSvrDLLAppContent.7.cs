@@ -6,7 +6,7 @@ using System.IO; // For serialization into a file
 using System.Reflection;
 using AOLUtils;
 using AOLServiceDLL;
-using AOLDUtilM;
+using BelneLia.AO.DUtils;
 
 namespace WelveNex
 {

@@ -6,8 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using LANRAVEXLocalization.Properties;
-using LANRAVEXUtils;
+using AOLLocalization.Properties;
+using AOLUtils;
 
 namespace WelveNex
 {
@@ -146,7 +146,7 @@ namespace WelveNex
             {
                 try
                 {
-                    sRet = GetClientWorkDir(DataSvrDLLAppContent.m_LANRAVEXSysWorkDirTop, CliPCName, out sWork);
+                    sRet = GetClientWorkDir(DataSvrDLLAppContent.m_AOLSysWorkDirTop, CliPCName, out sWork);
                     if (sRet.Length > 0)
                     {
                         goto MyEnd;
@@ -194,11 +194,11 @@ namespace WelveNex
 
                     sSchemaIni = SchemaUtils.GetProcValsSchema();
                     sFldsEx = SchemaUtils.GetProcValFieldsEx();
-                    sRet = SQLDBUtils.GetSQLSchemaForProcessValuesInsert(LANRAVEXConstants.StringTabForBCP, out sSchemaIni);
+                    sRet = SQLDBUtils.GetSQLSchemaForProcessValuesInsert(AOLConstants.StringTabForBCP, out sSchemaIni);
                     if (sRet.Length > 0)
                         goto MyEnd;
 
-                    sRet = SQLDBUtils.AddNewRsFromTextFileViaCN(RunInfoDBUtils.m_cnRunInfoDBSQL, sWork, LANRAVEXConstants.StringSemicolon, sSchemaIni, sTxtFileName,
+                    sRet = SQLDBUtils.AddNewRsFromTextFileViaCN(RunInfoDBUtils.m_cnRunInfoDBSQL, sWork, AOLConstants.StringSemicolon, sSchemaIni, sTxtFileName,
                                                                 sTxtFileNameWithoutExt + " (" + sFldsEx + ")", "SELECT " + sFldsEx);
 
                     if (sRet.Length > 0)
@@ -299,13 +299,13 @@ namespace WelveNex
 
                     bFielExist = false;
 
-                    sRet = AppUtils.CheckWorkDir(AppContentBase.LANRAVEXSysWorkDir);
+                    sRet = AppUtils.CheckWorkDir(AppContentBase.AOLSysWorkDir);
                     if (sRet.Length > 0)
                     {
                         goto MyEnd;
                     }
 
-                    sRet = GetClientWorkDir(DataSvrDLLAppContent.m_LANRAVEXSysWorkDirTop, ClientFolderName, out sProjectWorkDirTop);
+                    sRet = GetClientWorkDir(DataSvrDLLAppContent.m_AOLSysWorkDirTop, ClientFolderName, out sProjectWorkDirTop);
                     if (sRet.Length > 0)
                     {
                         goto MyEnd;
@@ -352,7 +352,7 @@ namespace WelveNex
 
                     //Get columns
                     sFlds = SchemaUtils.GetProcValFieldsEx();
-                    sRet = SQLDBUtils.GetSQLSchemaForProcessValuesInsert(LANRAVEXConstants.StringTabForBCP, out sSchema);
+                    sRet = SQLDBUtils.GetSQLSchemaForProcessValuesInsert(AOLConstants.StringTabForBCP, out sSchema);
                     if (sRet.Length > 0)
                         goto MyEnd;
 
@@ -365,9 +365,9 @@ namespace WelveNex
                     sSQL = $"SELECT {sFlds} FROM {sFullTN} ORDER BY ID ";
 
                     List<string> lstFldsOrder = new List<string>() { "ID", Resources.ReadOnly, Resources.TagName, Resources.Value, Resources.CharValue, Resources.Quality, Resources.AverageValue, Resources.AverageQuality, Resources.Linktype, Resources.VariableName };
-                    sFldsOrder = string.Join(LANRAVEXConstants.StringTab, lstFldsOrder);
+                    sFldsOrder = string.Join(AOLConstants.StringTab, lstFldsOrder);
 
-                    sRet = SQLDBUtils.ExecuteExportTableInfo2TxtFile(cnSQL, sSQL, Path.Combine(sProjectWorkDirTop, $"{sTxtFileNameWithoutExt}.txt"), LANRAVEXConstants.StringTabForBCP, sFldsOrder);
+                    sRet = SQLDBUtils.ExecuteExportTableInfo2TxtFile(cnSQL, sSQL, Path.Combine(sProjectWorkDirTop, $"{sTxtFileNameWithoutExt}.txt"), AOLConstants.StringTabForBCP, sFldsOrder);
                     if (sRet.Length > 0)
                         goto MyEnd;
 
@@ -425,13 +425,13 @@ namespace WelveNex
                     //RunInfoDB first
                     SQLDBUtils.CreateRunInfoDB(AppContentBase.ProjectName, AppContentBase.ProjectTopDir);
 
-                    sRet = AppUtils.CheckWorkDir(AppContentBase.LANRAVEXSysWorkDir);
+                    sRet = AppUtils.CheckWorkDir(AppContentBase.AOLSysWorkDir);
                     if (sRet.Length > 0)
                     {
                         goto MyEnd;
                     }
 
-                    sRoot = DataSvrDLLAppContent.m_LANRAVEXSysWorkDirTop;
+                    sRoot = DataSvrDLLAppContent.m_AOLSysWorkDirTop;
                     sRet = AppUtils.CheckWorkDir(sRoot);
                     if (sRet.Length > 0)
                     {
@@ -462,7 +462,7 @@ namespace WelveNex
 
                     //Prepare the content
 
-                    sRet = SQLDBUtils.GetSQLSchemaForTagValsBulkInsertWithoutName(LANRAVEXConstants.StringTabForBCP, out sSchema);
+                    sRet = SQLDBUtils.GetSQLSchemaForTagValsBulkInsertWithoutName(AOLConstants.StringTabForBCP, out sSchema);
                     if (sRet.Length > 0)
                         goto MyEnd;
 
@@ -483,7 +483,7 @@ namespace WelveNex
                             else
                             {
                                 //20080919  Have to add explicite double format since default rounding in exportation of data getting from OLEDB has digital issue.
-                                sArFlds[1] = pTagCVTB.Value.ToString(LANRAVEXConstants.Culture_enUS);
+                                sArFlds[1] = pTagCVTB.Value.ToString(AOLConstants.Culture_enUS);
                                 sArFlds[2] = "";
                             }
 
@@ -495,7 +495,7 @@ namespace WelveNex
 
                         sContent = string.Join("\r\n", sArSavedVals);
 
-                        sRet = SQLDBUtils.AddNewRsFromContentStringViaCN(RunInfoDBUtils.m_cnRunInfoDBSQL, sRoot, LANRAVEXConstants.StringSemicolon, sSchema, "TagVals.txt", sContent,
+                        sRet = SQLDBUtils.AddNewRsFromContentStringViaCN(RunInfoDBUtils.m_cnRunInfoDBSQL, sRoot, AOLConstants.StringSemicolon, sSchema, "TagVals.txt", sContent,
                             "TagValsTemp (TID, [Value], CharVal, Quality)", "SELECT TID, [Value], CharVal, Quality");
                         if (sRet.Length > 0)
                             goto MyEnd;
@@ -637,13 +637,13 @@ namespace WelveNex
                 }
 
 
-                sRet = AppUtils.CheckWorkDir(AppContentBase.LANRAVEXSysWorkDir);
+                sRet = AppUtils.CheckWorkDir(AppContentBase.AOLSysWorkDir);
                 if (sRet.Length > 0)
                 {
                     goto MyEnd;
                 }
 
-                sRet = AppUtils.CheckWorkDir(DataSvrDLLAppContent.m_LANRAVEXSysWorkDirTop);
+                sRet = AppUtils.CheckWorkDir(DataSvrDLLAppContent.m_AOLSysWorkDirTop);
                 if (sRet.Length > 0)
                 {
                     goto MyEnd;
@@ -657,7 +657,7 @@ namespace WelveNex
                 }
 
                 string sClientDir;
-                sRet = GetClientWorkDir(DataSvrDLLAppContent.m_LANRAVEXSysWorkDirTop, ClientFolderName, out sClientDir);
+                sRet = GetClientWorkDir(DataSvrDLLAppContent.m_AOLSysWorkDirTop, ClientFolderName, out sClientDir);
                 if (sRet.Length > 0)
                 {
                     goto MyEnd;
@@ -678,10 +678,10 @@ namespace WelveNex
                 //2. remove variable prefix
                 if (!string.IsNullOrEmpty(sFileContent))
                 {
-                    sArAllLines = sFileContent.Split(LANRAVEXConstants.StringArrayNewLine, StringSplitOptions.None);
+                    sArAllLines = sFileContent.Split(AOLConstants.StringArrayNewLine, StringSplitOptions.None);
                     for (int i = 0; i < sArAllLines.Length; i++)
                     {
-                        sArFlds = sArAllLines[i].Split(LANRAVEXConstants.CharTabArray);
+                        sArFlds = sArAllLines[i].Split(AOLConstants.CharTabArray);
                         if (i == 0)
                         {
                             for (int j = 0; j < sArFlds.Length; j++)
@@ -708,11 +708,11 @@ namespace WelveNex
                                 }
                             }
 
-                            sArAllLines[i] = string.Join(LANRAVEXConstants.CharTabArray[0].ToString(), sArFlds);
+                            sArAllLines[i] = string.Join(AOLConstants.CharTabArray[0].ToString(), sArFlds);
                         }
                     }
 
-                    sFileContent = string.Join(LANRAVEXConstants.StringArrayNewLine[0], sArAllLines);
+                    sFileContent = string.Join(AOLConstants.StringArrayNewLine[0], sArAllLines);
                 }
             }
             catch (Exception ex)

@@ -456,7 +456,7 @@ namespace WelveNex
                 }
                 else
                 {
-                    DataSvrDLLAppContent.m_iCycle = DataSvrDLLAppContent.m_iCycle + 1;
+                    DataSvrDLLAppContent.m_iCycle = (short)(DataSvrDLLAppContent.m_iCycle + 1);
                 }
                 
                 // Get the write suppress flag
@@ -940,7 +940,7 @@ namespace WelveNex
                 b_Resolve = false;
 
                 // Check for signal to do regular re-solve
-                DataSvrDLLAppContent.m_irCycle = DataSvrDLLAppContent.m_irCycle + 1;
+                DataSvrDLLAppContent.m_irCycle = (short)(DataSvrDLLAppContent.m_irCycle + 1);
                 if (DataSvrDLLAppContent.m_irCycle > DataSvrDLLAppContent.m_nrCycle)
                 {
                     DataSvrDLLAppContent.m_irCycle = 1;
@@ -996,7 +996,7 @@ namespace WelveNex
                     nErrInd = 410;
                 }
                 // Online data collection cycle (find isCycle)
-                DataSvrDLLAppContent.m_isCycle = DataSvrDLLAppContent.m_isCycle + 1;
+                DataSvrDLLAppContent.m_isCycle = (short)(DataSvrDLLAppContent.m_isCycle + 1);
                 // Every m_nsCycle analysis cycles, tag values are stored to the run-info table. A
                 // failure here is only logged.
                 if (DataSvrDLLAppContent.m_isCycle > DataSvrDLLAppContent.m_nsCycle)

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Text;
+
+namespace AOLUtils
+{
+    public class AOLVar
+    {
+        public string NameWORoot;
+        public int TargetTag;
+        public int RTOResultsValue;
+        public int FCaseOutTag;
+        public int ShadowPrice;
+        public int ActiveConstraint;
+        public int RTOResultsMove;
+        public int ImplFlag;
+        public int ImplMove;
+        public int ImplTarget;
+        public int CtrlLastUpdateTime1;
+        public int CtrlLastUpdateTime2;
+        public int DMCPUpdateFlag;
+    }
+}

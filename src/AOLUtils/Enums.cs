@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Text;
+
+namespace AOLUtils
+{
+    public static class Enums
+    {
+        public static class MessageLevel
+        {
+            public const short Verbose = 3;
+        }
+    }
+}

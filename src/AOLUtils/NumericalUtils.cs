@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Text;
+
+namespace AOLUtils
+{
+    public static class NumericalUtils
+    {
+        public static bool EqualsToRMiss(float fValue)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

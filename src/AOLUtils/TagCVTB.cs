@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Text;
+
+namespace AOLUtils
+{
+    public class TagCVTB
+    {
+        public int TID;
+        public string Name;
+        public string Description;
+        public string DataSource;
+        public float Value;
+        public string CharVal;
+        public short ValQual;
+        public string SSDQual;
+        public short TagType;
+        public short ValueDataType;
+        public float Average;
+        public short AvgQual;
+        public float SSDev;
+        public float SsdIndicator;
+        public int SSTimeSpan;
+        public short AveragePeriod;
+        public short SSMethod;
+        public short SSType;
+        public double SSTrendTol;
+        public double SSTolDouble;
+        public double MinTol;
+        public double Trend;
+        public double HeavyFilter;
+        public double LightFilter;
+        public double UpperLimit;
+        public double LowerLimit;
+        public short UpperLimitClampFlag;
+        public short LowerLimitClampFlag;
+        public short BadFlagFrozenVal;
+        public bool TreatedAsDCSTag;
+        public bool ShouldHaveAverage;
+        public bool ReadyToBackup;
+        public bool UseDSForOnline;
+        public bool TrendOn;
+        public bool Excluded;
+        public bool IsValueSet { get; set; }
+        public string SSOutTID;
+        public string AvgOutTID;
+        public short NSSDBadTrendVals;
+        public short NAvgBadTrendVals;
+        public int m_TrendValueCount;
+        public int m_AdditionalPointsNeeded;
+        public DateTime m_StartTime;
+        public DateTime m_EndTime;
+        public bool IsTrended()
+        {
+            throw new NotImplementedException();
+        }
+        public short CanBeTrended()
+        {
+            throw new NotImplementedException();
+        }
+        public float GetTrendVal(int iTrendID)
+        {
+            throw new NotImplementedException();
+        }
+        public string CheckForFrozenValues(int iTrendID)
+        {
+            throw new NotImplementedException();
+        }
+        public string SetHistoricalTrendValueAndQuality(int iTrendID, float fValue, short iQual)
+        {
+            throw new NotImplementedException();
+        }
+        public void InitSSD()
+        {
+            throw new NotImplementedException();
+        }
+        public void InitAvg()
+        {
+            throw new NotImplementedException();
+        }
+        public void SetTrendQual(int iTrendID)
+        {
+            throw new NotImplementedException();
+        }
+        public void CalcSSDev()
+        {
+            throw new NotImplementedException();
+        }
+        public void CalcAvg()
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

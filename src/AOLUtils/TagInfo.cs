@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Text;
+
+namespace AOLUtils
+{
+    public class TagInfo
+    {
+        public int TID;
+        public string CharVal;
+        public short Qual;
+        public short ValueDataType;
+    }
+}
