@@ -8,7 +8,7 @@ using System.Text;
 
 namespace AOLUtils
 {
-    public class AppContentBase
+    public partial class AppContentBase
     {
         public static string ProjectName { get; set; }
         public static string ProjectPath { get; set; }
@@ -70,34 +70,6 @@ namespace AOLUtils
             throw new NotImplementedException();
         }
         public static string GetAOLSysWorkDir(out string sParentDir)
-        {
-            throw new NotImplementedException();
-        }
-        public static void ReinitializeTrendIDAndCound()
-        {
-            throw new NotImplementedException();
-        }
-        public static void ClearNonSsCols()
-        {
-            throw new NotImplementedException();
-        }
-        public static void ReInitSections()
-        {
-            throw new NotImplementedException();
-        }
-        public static void CalcSectionSS()
-        {
-            throw new NotImplementedException();
-        }
-        public static void EvaluateAllFormula(string sArg, string sLogFile)
-        {
-            throw new NotImplementedException();
-        }
-        public static int GetWinLen(int iMinutes)
-        {
-            throw new NotImplementedException();
-        }
-        public static void GetAValueForDataServer(int iAct, int iListID, int iTID, ref int iStatus)
         {
             throw new NotImplementedException();
         }

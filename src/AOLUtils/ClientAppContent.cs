@@ -31,26 +31,6 @@ namespace AOLUtils
         {
             throw new NotImplementedException();
         }
-        public static string LoadSections(SqlConnection cn)
-        {
-            throw new NotImplementedException();
-        }
-        public static void GenCfgXMLForAW()
-        {
-            throw new NotImplementedException();
-        }
-        public static void SaveFileForRtoWatchToDisk()
-        {
-            throw new NotImplementedException();
-        }
-        public static void GetExlcudedOunt(out int iNeh, out int iNeavg, out int iNehor, out int iNehtd, out int iNehsd)
-        {
-            throw new NotImplementedException();
-        }
-        public static string GetSectionSSDRpt(out string sRes)
-        {
-            throw new NotImplementedException();
-        }
         public string ConfigDBConsistencyCheck(string sProjectName, SqlConnection cn, string sPw, string sClientFolderName, ref List<string> listRes, bool[] arrPreScanCC, bool bCfgClientFolderChanged, out int[] nErrors)
         {
             throw new NotImplementedException();

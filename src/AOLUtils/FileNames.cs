@@ -1,25 +1,22 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
-using System.Globalization;
-using System.Text;
+using System.Diagnostics;
 
 namespace AOLUtils
 {
+    // Names of the project's files; the callers combine them with the project folder.
     public static class FileNames
     {
-        public static string ConfigDataFileName;
-        public static string SSDRTConfigDataFileName;
-        public static string SSDRTConfigLogFileName;
-        public static string TempConfigDataFileName;
-        public static string TempConfigLogFileName;
-        public static string EngRTConfigDataFileName;
-        public static string EngRTConfigLogFileName;
+        public static string ConfigDataFileName = "AOLConfig.mdf";
+        public static string SSDRTConfigDataFileName = "SSDRTConfig.mdf";
+        public static string SSDRTConfigLogFileName = "SSDRTConfig_log.ldf";
+        public static string TempConfigDataFileName = "TempConfig.mdf";
+        public static string TempConfigLogFileName = "TempConfig_log.ldf";
+        public static string EngRTConfigDataFileName = "EngRTConfig.mdf";
+        public static string EngRTConfigLogFileName = "EngRTConfig_log.ldf";
+
         public static string GetProcessDebugFileName()
         {
-            throw new NotImplementedException();
+            return "DataSvrDebug_" + Process.GetCurrentProcess().Id.ToString() + ".log";
         }
     }
 }

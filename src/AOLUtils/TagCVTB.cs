@@ -8,7 +8,7 @@ using System.Text;
 
 namespace AOLUtils
 {
-    public class TagCVTB
+    public partial class TagCVTB
     {
         public int TID;
         public string Name;
@@ -54,45 +54,5 @@ namespace AOLUtils
         public int m_AdditionalPointsNeeded;
         public DateTime m_StartTime;
         public DateTime m_EndTime;
-        public bool IsTrended()
-        {
-            throw new NotImplementedException();
-        }
-        public short CanBeTrended()
-        {
-            throw new NotImplementedException();
-        }
-        public float GetTrendVal(int iTrendID)
-        {
-            throw new NotImplementedException();
-        }
-        public string CheckForFrozenValues(int iTrendID)
-        {
-            throw new NotImplementedException();
-        }
-        public string SetHistoricalTrendValueAndQuality(int iTrendID, float fValue, short iQual)
-        {
-            throw new NotImplementedException();
-        }
-        public void InitSSD()
-        {
-            throw new NotImplementedException();
-        }
-        public void InitAvg()
-        {
-            throw new NotImplementedException();
-        }
-        public void SetTrendQual(int iTrendID)
-        {
-            throw new NotImplementedException();
-        }
-        public void CalcSSDev()
-        {
-            throw new NotImplementedException();
-        }
-        public void CalcAvg()
-        {
-            throw new NotImplementedException();
-        }
     }
 }
