@@ -45,6 +45,7 @@ namespace AOLUtils
         public bool UseDSForOnline;
         public bool TrendOn;
         public bool Excluded;
+        public int SectionID;
         public bool IsValueSet { get; set; }
         public string SSOutTID;
         public string AvgOutTID;
