@@ -68,6 +68,11 @@ namespace WelveNex
                     sMsg = "";
                 }
                 DataSvrDLLAppContent.m_AOLSysWorkDirTop = System.IO.Path.Combine(sParentDir, m_ProjectNameModified, "SSD");
+                sMsg = Utils.SQLDBUtils.CreateRunInfoDB(Utils.AppContentBase.ProjectName, Utils.AppContentBase.ProjectTopDir);
+                if (sMsg != "")
+                {
+                    Utils.MessageUtils.LogMessageToSSDLog(Utils.AppContentBase.m_fnSSDLog, sMsg, true);
+                }
             }
         }
 

@@ -723,6 +723,11 @@ namespace WelveNex
                     {
                         goto NormalReturn;
                     }
+                    sReturn = LoadSigs(m_cnSSDRTCfgDBSQL);
+                    if (sReturn != "")
+                    {
+                        goto NormalReturn;
+                    }
 
                     MessageUtils.CheckSSDLogSize(AppContentBase.m_fnSSDLog, AppContentBase.m_MaxLogFileSize);
                     MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, AOLLocalization.Properties.Resources.TagsLoadedSuccessfully, true);
@@ -793,6 +798,15 @@ namespace WelveNex
 
             m_ConfigScanTime = AOLTime.AOLTimeStamp();
 
+            // Backup readiness is re-checked after InitializeListPDBackupStatus reset it, and the SSD
+            // read and write lists (1 and 2) are built before the signal lists.
+            sReturn = CheckPDBackupReadiness(out List<string> lstPDBackupMessages);
+            lstPDBackupMessages.ForEach(s => MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, s));
+            if (sReturn == "")
+                sReturn = InitializeSSDLists(AppContentBase.m_fnSSDLog, ref iResult);
+            if (sReturn != "")
+                goto NormalReturn;
+
             // Initialize Signal Lists
             sReturn = InitializeSignalLists(out iResult);
             if (sReturn != "")
@@ -834,6 +848,7 @@ namespace WelveNex
             {
                 goto NormalReturn;
             }
+            m_FirstTimeCfgLoading = false;
         }
         catch (Exception exc)
         {

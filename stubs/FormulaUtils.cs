@@ -1,22 +1,16 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
-using System.Globalization;
-using System.Text;
-
+// Stand-in for the Excel host that the product used for formula tags. There is no Excel here:
+// formula tags are evaluated by AppContentBase.EvaluateAllFormula itself, so there is nothing to
+// start or to release.
 namespace AOLUtils
 {
     public static class FormulaUtils
     {
         public static string CheckAOLExcel()
         {
-            throw new NotImplementedException();
+            return "";
         }
         public static void UnloadExcel()
         {
-            throw new NotImplementedException();
         }
     }
 }

@@ -8,9 +8,10 @@ using System.Text;
 
 namespace AOLUtils
 {
+    // A model variable; each int member is the TID of one of its tag links (0 = none).
     public class AOLVar
     {
-        public string NameWORoot;
+        public string NameWORoot = "";
         public int TargetTag;
         public int RTOResultsValue;
         public int FCaseOutTag;

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
+using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace AOLUtils
 {
@@ -20,29 +22,80 @@ namespace AOLUtils
     public partial class AppContentBase
     {
         public static Dictionary<int, SectionSS> m_dicSectionIDSection = new Dictionary<int, SectionSS>();
+        private static readonly DataTable m_dtFormula = new DataTable();
+        private static readonly Regex m_rxFormulaTag = new Regex(@"\[([^\]]+)\]");
+
         public static void ReinitializeTrendIDAndCound()
         {
-            throw new NotImplementedException();
+            m_CurrentTrendID = -1;
+            m_CurrentTrendCount = 0;
         }
         public static void ClearNonSsCols()
         {
-            throw new NotImplementedException();
+            m_lstHNonSSTagTID.Clear();
+            m_lstTNonSSTagTID.Clear();
+            m_lstSNonSSTagTID.Clear();
+            m_MaximumVariation = 0;
+            m_MaximumDeviation = 0;
         }
         public static void ReInitSections()
         {
-            throw new NotImplementedException();
+            foreach (SectionSS xSection in m_dicSectionIDSection.Values)
+            {
+                xSection.NBadOpt = 0;
+                xSection.NBadRpt = 0;
+            }
         }
         public static void CalcSectionSS()
         {
-            throw new NotImplementedException();
+            foreach (SectionSS xSection in m_dicSectionIDSection.Values)
+            {
+                xSection.OptSS = xSection.NBadOpt <= m_SSMaxBadTags;
+                xSection.RampSS = xSection.NBadRpt <= m_SSMaxBadTags;
+            }
         }
+        // Each [TagName] in a formula is replaced by that tag's value; sArg is not used.
         public static void EvaluateAllFormula(string sArg, string sLogFile)
         {
-            throw new NotImplementedException();
+            TagCVTB xTag;
+            string sExpr;
+            foreach (string sTID in m_lstFormulaTID)
+            {
+                xTag = m_dicTIDTagCVTB[sTID];
+                try
+                {
+                    sExpr = m_rxFormulaTag.Replace((string)m_dicTIDFormulaTag[sTID], delegate (Match m)
+                    {
+                        string sRefTID;
+                        if (!m_dicTagNameUTID.TryGetValue(m.Groups[1].Value.Trim().ToUpper(), out sRefTID))
+                        {
+                            throw new Exception("Tag " + m.Groups[1].Value + " does not exist.");
+                        }
+                        return "(" + ((double)m_dicTIDTagCVTB[sRefTID].Value).ToString("R", CultureInfo.InvariantCulture) + ")";
+                    });
+                    float fValue = Convert.ToSingle(m_dtFormula.Compute(sExpr, ""), CultureInfo.InvariantCulture);
+                    if (float.IsNaN(fValue) || float.IsInfinity(fValue))
+                    {
+                        throw new Exception("The result is not a number.");
+                    }
+                    xTag.Value = fValue;
+                    xTag.ValQual = (short)DataQuality.Good;
+                }
+                catch (Exception ex)
+                {
+                    xTag.ValQual = 1;
+                    MessageUtils.LogMessageToSSDLog(sLogFile, "Formula of tag " + xTag.Name + " (" + m_dicTIDFormulaTag[sTID] + ") failed: " + ex.Message);
+                }
+            }
         }
         public static int GetWinLen(int iMinutes)
         {
-            throw new NotImplementedException();
+            int iWinLen = (int)Math.Floor(iMinutes / (double)m_SSColFreq + 1e-6);
+            if (m_NumDataPoints > 0 && iWinLen > m_NumDataPoints)
+            {
+                iWinLen = m_NumDataPoints;
+            }
+            return Math.Max(iWinLen, 1);
         }
     }
 }

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
-using System.Globalization;
-using System.Text;
+using System.Reflection;
 
 namespace AOLUtils
 {
@@ -12,7 +8,30 @@ namespace AOLUtils
     {
         public static string AddTagNameToDicDSNameUTagNameList(string sDSNameU, string sTagName, TagDataType eType, Dictionary<string, Dictionary<string, TagPDIO>> dic)
         {
-            throw new NotImplementedException();
+            string sReturn = "";
+            try
+            {
+                Dictionary<string, TagPDIO> dicTagNameUTagPDIO;
+                if (!dic.TryGetValue(sDSNameU, out dicTagNameUTagPDIO))
+                {
+                    dicTagNameUTagPDIO = new Dictionary<string, TagPDIO>();
+                    dic.Add(sDSNameU, dicTagNameUTagPDIO);
+                }
+                string sTagNameU = sTagName.ToUpper();
+                if (!dicTagNameUTagPDIO.ContainsKey(sTagNameU))
+                {
+                    dicTagNameUTagPDIO.Add(sTagNameU, new NamedTagPDIO { TagName = sTagName, DataType = eType });
+                }
+            }
+            catch (Exception ex)
+            {
+                sReturn = ex.Message + "\r\n" + ex.StackTrace;
+            }
+            if (sReturn != "")
+            {
+                sReturn += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
+            }
+            return sReturn;
         }
     }
 }

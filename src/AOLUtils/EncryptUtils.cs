@@ -12,7 +12,7 @@ namespace AOLUtils
     {
         public static void FormulaProtectionInit()
         {
-            throw new NotImplementedException();
+            // Formula text is kept plain: there is nothing to set up.
         }
     }
 }

@@ -12,31 +12,86 @@ namespace AOLUtils
     {
         public static bool GetFileContentWithEncoding(string sPath, Encoding enc, out string sContent)
         {
-            throw new NotImplementedException();
+            sContent = "";
+            try
+            {
+                if (!System.IO.File.Exists(sPath))
+                {
+                    return false;
+                }
+                sContent = System.IO.File.ReadAllText(sPath, enc);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
         public static bool GetFileContent(string sPath, out string sContent)
         {
-            throw new NotImplementedException();
+            return GetFileContentWithEncoding(sPath, Encoding.UTF8, out sContent);
         }
         public static string PutFileContent(string sPath, string sContent)
         {
-            throw new NotImplementedException();
+            return PutFileContentWithEncoding(sPath, new UTF8Encoding(false), sContent);
         }
         public static string PutFileContentWithEncoding(string sPath, Encoding enc, string sContent)
         {
-            throw new NotImplementedException();
+            string sMsg = "";
+            try
+            {
+                System.IO.File.WriteAllText(sPath, sContent, enc);
+            }
+            catch (Exception ex)
+            {
+                sMsg = ex.Message + "\r\n" + ex.StackTrace + "\r\nRoutine=" + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+            }
+            return sMsg;
         }
         public static string DeleteSQLDBFiles(string sPath)
         {
-            throw new NotImplementedException();
+            string sMsg = "";
+            try
+            {
+                // Pooled connections would keep the file in use.
+                SqlConnection.ClearAllPools();
+                if (System.IO.File.Exists(sPath))
+                {
+                    System.IO.File.Delete(sPath);
+                }
+            }
+            catch (Exception ex)
+            {
+                sMsg = ex.Message + "\r\n" + ex.StackTrace + "\r\nRoutine=" + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+            }
+            return sMsg;
         }
         public static string FileTo2Arrays(string sContent, bool bFlag, out int iCount, out string[] arrTIDs, out string[] arrValues)
         {
-            throw new NotImplementedException();
+            // Each non-blank line is "TID or name;value[;more fields]"; the first two fields go to
+            // the arrays. bFlag true trims blanks around the fields.
+            List<string> lstTID = new List<string>();
+            List<string> lstValue = new List<string>();
+            string[] arrField;
+
+            foreach (string sLine in (sContent ?? "").Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (sLine.Trim() == "")
+                {
+                    continue;
+                }
+                arrField = sLine.Split(new string[] { AOLConstants.StringSemicolon }, StringSplitOptions.None);
+                lstTID.Add(bFlag ? arrField[0].Trim() : arrField[0]);
+                lstValue.Add(arrField.Length < 2 ? "" : (bFlag ? arrField[1].Trim() : arrField[1]));
+            }
+            iCount = lstTID.Count;
+            arrTIDs = lstTID.ToArray();
+            arrValues = lstValue.ToArray();
+            return "";
         }
         public static string ListToFile(List<string> lst, string sPath)
         {
-            throw new NotImplementedException();
+            return PutFileContent(sPath, String.Join("\r\n", lst) + "\r\n");
         }
     }
 }

@@ -1,15 +1,13 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
-using System.Globalization;
-using System.Text;
 
 namespace AOLUtils
 {
+    // One historian sample. EnsureEnoughTrendData reads the first three properties by reflection,
+    // in this order: time stamp, value, quality text code.
     public class HistorianValueQuality
     {
-
+        public DateTime TimeStamp { get; set; }
+        public float Value { get; set; }
+        public string Quality { get; set; }
     }
 }

@@ -17,5 +17,19 @@ namespace AOLUtils
         public APlusRunType APRunType;
         public bool IsAPlusModel { get; set; }
         public float InitTimeOut;
+
+        // Every model has each model-wise signal, keyed by upper-case name, without a tag (TID 0)
+        // until LoadSigTIDMIDs assigns one.
+        public ModelRT()
+        {
+            m_dicSigNameUAOLSingal = new Dictionary<string, AOLSignal>();
+            foreach (KeyValuePair<string, Tuple<string, float, string, bool>> kv in AOLSignal.m_dicSigNameUDef)
+            {
+                if (kv.Value.Item4)
+                {
+                    m_dicSigNameUAOLSingal.Add(kv.Key, new AOLSignal(kv.Value.Item1));
+                }
+            }
+        }
     }
 }

@@ -10,9 +10,12 @@ namespace AOLUtils
 {
     public static class NumericalUtils
     {
+        // The "missing value" sentinel.
+        public const float RMiss = 1e+35f;
+
         public static bool EqualsToRMiss(float fValue)
         {
-            throw new NotImplementedException();
+            return fValue == RMiss;
         }
     }
 }

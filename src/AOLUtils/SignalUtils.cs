@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 
 namespace AOLUtils
@@ -12,7 +13,18 @@ namespace AOLUtils
     {
         public static string GetSigTagDefaultValue(string sSigName, out float fValue)
         {
-            throw new NotImplementedException();
+            string sMsg = "";
+            Tuple<string, float, string, bool> xDef;
+            fValue = 0;
+            if (AOLSignal.m_dicSigNameUDef.TryGetValue((sSigName ?? "").ToUpper(), out xDef))
+            {
+                fValue = xDef.Item2;
+            }
+            else
+            {
+                sMsg = "Unknown signal " + sSigName + "." + "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
+            }
+            return sMsg;
         }
     }
 }

@@ -8,20 +8,22 @@ using System.Text;
 
 namespace AOLUtils
 {
+    // A tag's entry in the current value table. It starts without a value: quality 6
+    // (InitialValue) until a value is read or set.
     public partial class TagCVTB
     {
         public int TID;
-        public string Name;
-        public string Description;
-        public string DataSource;
+        public string Name = "";
+        public string Description = "";
+        public string DataSource = "";
         public float Value;
-        public string CharVal;
-        public short ValQual;
-        public string SSDQual;
+        public string CharVal = "";
+        public short ValQual = (short)DataQuality.InitialValue;
+        public string SSDQual = QualUtils.QualInt2C((short)DataQuality.InitialValue);
         public short TagType;
         public short ValueDataType;
         public float Average;
-        public short AvgQual;
+        public short AvgQual = (short)DataQuality.InitialValue;
         public float SSDev;
         public float SsdIndicator;
         public int SSTimeSpan;
@@ -46,9 +48,15 @@ namespace AOLUtils
         public bool TrendOn;
         public bool Excluded;
         public int SectionID;
-        public bool IsValueSet { get; set; }
-        public string SSOutTID;
-        public string AvgOutTID;
+        public bool IsValueSet
+        {
+            get
+            {
+                return ValQual != (short)DataQuality.InitialValue;
+            }
+        }
+        public string SSOutTID = "0";
+        public string AvgOutTID = "0";
         public short NSSDBadTrendVals;
         public short NAvgBadTrendVals;
         public int m_TrendValueCount;

@@ -8,11 +8,12 @@ using System.Text;
 
 namespace AOLUtils
 {
+    // One tag's value read from or written to a process-data source.
     public class TagPDIO
     {
-        public short ValQual;
+        public short ValQual = (short)DataQuality.InitialValue;
         public float Value;
-        public string CharVal;
+        public string CharVal = "";
         public bool WriteOut;
     }
 }

@@ -1,23 +1,90 @@
+// Stand-in for the product's Windows service, which the data server reaches by .NET remoting at
+// tcp://<host>:<port>/AOLService (DMaster.SendSSDObjToSvc). It keeps the data server object handed
+// to it per project and makes the temporary copy of a project's configuration database.
+// stubs/AOLService hosts it; its host sets m_ProjectsFolder.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
 using System.Globalization;
-using System.Text;
+using System.IO;
+using System.Reflection;
+using AOLUtils;
 
 namespace AOLServiceDLL
 {
-    public class TheAOLDCOM
+    public class TheAOLDCOM : MarshalByRefObject
     {
+        // The folder holding one sub-folder per project.
+        public static string m_ProjectsFolder = "";
+
+        private readonly Dictionary<string, object> m_dicProjectSSDObj = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        public TheAOLDCOM()
+        {
+            ServerUICulture = CultureInfo.CurrentUICulture;
+        }
+
         public CultureInfo ServerUICulture { get; set; }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
         public string SetSSDObj(string sProjectName, ref object oSSDObj)
         {
-            throw new NotImplementedException();
+            lock (m_dicProjectSSDObj)
+            {
+                m_dicProjectSSDObj[sProjectName] = oSSDObj;
+            }
+            return "";
         }
+
+        // The data server object last handed in for the project, or null.
+        public object GetSSDObj(string sProjectName)
+        {
+            object oSSDObj;
+            lock (m_dicProjectSSDObj)
+            {
+                m_dicProjectSSDObj.TryGetValue(sProjectName, out oSSDObj);
+            }
+            return oSSDObj;
+        }
+
         public string CreateACopyOfCfgDB(string sProjectName)
         {
-            throw new NotImplementedException();
+            string sRet = "";
+            try
+            {
+                string sProjectDir = Path.Combine(m_ProjectsFolder, sProjectName);
+                string sDataFile = Path.Combine(sProjectDir, FileNames.ConfigDataFileName);
+                string sLogFile = Path.Combine(sProjectDir, Path.GetFileNameWithoutExtension(FileNames.ConfigDataFileName) + "_log.ldf");
+                foreach (string sFile in new string[] { sDataFile, sLogFile })
+                {
+                    if (!File.Exists(sFile))
+                    {
+                        sRet = string.Format(AOLLocalization.Properties.Resources.FileDoesNotExist, sFile);
+                        goto errLabel;
+                    }
+                }
+                // The copy is a database made now: it carries the time of the copy, not the
+                // source's, since the reload compares the DBChange time with it.
+                string sTempDataFile = Path.Combine(sProjectDir, FileNames.TempConfigDataFileName);
+                string sTempLogFile = Path.Combine(sProjectDir, FileNames.TempConfigLogFileName);
+                File.Copy(sDataFile, sTempDataFile, true);
+                File.Copy(sLogFile, sTempLogFile, true);
+                File.SetLastWriteTime(sTempDataFile, DateTime.Now);
+                File.SetLastWriteTime(sTempLogFile, DateTime.Now);
+            }
+            catch (Exception ex)
+            {
+                sRet = ex.Message + "\r\n" + ex.StackTrace;
+            }
+        errLabel:
+            if (sRet != "")
+            {
+                sRet += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
+            }
+            return sRet;
         }
     }
 }

@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using AOLUtils;
+using WelveNex;
+using Xunit;
+
+namespace DataSvrDLL.Tests
+{
+    public class SteadyStateTests
+    {
+        // The rule tests: a ring of 100 one-minute slots and no project loaded.
+        private static void ResetRules()
+        {
+            AppContentBase.m_SSColFreq = 1;
+            AppContentBase.m_NumDataPoints = 100;
+            AppContentBase.m_SSMaxBadValues = 2;
+            AppContentBase.m_SSMaxBadTags = 0;
+            AppContentBase.m_SSFlatLineCount = 0;
+            AppContentBase.m_NBadOpt = 0;
+            AppContentBase.m_NBadRpt = 0;
+            AppContentBase.m_HO_Prt = AppContentBase.m_HR_Prt = AppContentBase.m_RO_Prt = "OK";
+            AppContentBase.m_RR_Prt = AppContentBase.m_SO_Prt = AppContentBase.m_SR_Prt = "OK";
+            AppContentBase.m_lstExplanationForSolutionSteadyState = new List<string> { "time" };
+            AppContentBase.m_lstExplanationForRampSteadyState = new List<string> { "time" };
+            AppContentBase.m_dicSectionIDSection.Clear();
+            AppContentBase.m_dicTIDTagCVTB.Clear();
+            AppContentBase.m_lstSSDTagTID.Clear();
+            AppContentBase.m_lstAvgTagTID.Clear();
+            AppContentBase.ReinitializeTrendIDAndCound();
+            AppContentBase.ClearNonSsCols();
+        }
+
+        private static TagCVTB NewTag(int iTID, short iMethod, short iType = 0, int iSectionID = 0)
+        {
+            TagCVTB xTag = new TagCVTB
+            {
+                TID = iTID, Name = "T" + iTID, SSTimeSpan = 10, SSMethod = iMethod, SSType = iType,
+                HeavyFilter = 0.1, LightFilter = 0.7, SSTolDouble = 0.5, SSTrendTol = 1, MinTol = 0.01,
+                SectionID = iSectionID, ValueDataType = (short)TagDataType.PDNumeric
+            };
+            AppContentBase.m_dicTIDTagCVTB[iTID.ToString()] = xTag;
+            return xTag;
+        }
+
+        // One collection cycle per row: advance the ring and store each tag's value (NaN = bad).
+        private static void Collect(TagCVTB[] arrTags, Func<int, int, float> fnValue, int iCycles)
+        {
+            for (int c = 0; c < iCycles; c++)
+            {
+                AppContentBase.m_CurrentTrendID = (AppContentBase.m_CurrentTrendID + 1) % AppContentBase.m_NumDataPoints;
+                AppContentBase.m_CurrentTrendCount = Math.Min(AppContentBase.m_CurrentTrendCount + 1, AppContentBase.m_NumDataPoints);
+                for (int t = 0; t < arrTags.Length; t++)
+                {
+                    float f = fnValue(t, c);
+                    arrTags[t].Value = float.IsNaN(f) ? 0 : f;
+                    arrTags[t].ValQual = (short)(float.IsNaN(f) ? 1 : 0);
+                    arrTags[t].SetTrendQual(AppContentBase.m_CurrentTrendID);
+                }
+            }
+        }
+
+        [Fact]
+        public void CalcSSDevJudgesSteadyAndUnsteadySeriesByBothMethods()
+        {
+            ResetRules();
+            TagCVTB[] arrTags = { NewTag(1, 0), NewTag(2, 0), NewTag(3, 1), NewTag(4, 1), NewTag(5, 1) };
+            arrTags[4].MinTol = 1;
+            // 1 flat, 2 steps up late in the window, 3 varies by 0.01%, 4 swings 10..20,
+            // 5 swings by 0.1 around 0.1 (far above 0.5% but below its MinTol of 1).
+            float[][] arrSeries =
+            {
+                new float[] { 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 50 },
+                new float[] { 50, 50, 50, 50, 50, 50, 50, 50, 50, 50, 60, 60 },
+                new float[] { 100, 100.01f, 100, 100.01f, 100, 100.01f, 100, 100.01f, 100, 100.01f, 100, 100.01f },
+                new float[] { 10, 20, 10, 20, 10, 20, 10, 20, 10, 20, 10, 20 },
+                new float[] { 0.1f, 0.2f, 0, 0.1f, 0.2f, 0, 0.1f, 0.2f, 0, 0.1f, 0.2f, 0 },
+            };
+            Collect(arrTags, (t, c) => arrSeries[t][c], 12);
+            foreach (TagCVTB xTag in arrTags)
+            {
+                xTag.CalcSSDev();
+            }
+
+            Assert.Equal(new[] { "G", "B", "G", "B", "G" }, Array.ConvertAll(arrTags, x => x.SSDQual));
+            Assert.Equal(0f, arrTags[0].SSDev);
+            Assert.True(arrTags[1].SSDev > 0.5f && Math.Abs(arrTags[1].Trend) > 1);
+            Assert.Equal(new[] { "2" }, AppContentBase.m_lstHNonSSTagTID.ToArray());
+            Assert.Equal(new[] { "2" }, AppContentBase.m_lstTNonSSTagTID.ToArray());
+            Assert.Equal(new[] { "4" }, AppContentBase.m_lstSNonSSTagTID.ToArray());
+            Assert.True(arrTags[2].SSDev < 0.01f && arrTags[4].SSDev > 50f);
+            // Deviation in percent of the mean: 5 / 15 for the swinging tag.
+            Assert.InRange(arrTags[3].SSDev, 33f, 37f);
+            Assert.Equal(arrTags[3].SSDev / 0.5f, arrTags[3].SsdIndicator, 3);
+            Assert.Equal(2, AppContentBase.m_NBadOpt);
+            Assert.Equal(2, AppContentBase.m_NBadRpt);
+            Assert.NotEqual("OK", AppContentBase.m_HO_Prt);
+            Assert.NotEqual("OK", AppContentBase.m_SR_Prt);
+            Assert.Equal(3, AppContentBase.m_lstExplanationForSolutionSteadyState.Count);
+            Assert.Contains("T2", AppContentBase.m_lstExplanationForSolutionSteadyState[1]);
+            Assert.Equal(arrTags[4].SSDev, AppContentBase.m_MaximumDeviation, 3);
+
+            AppContentBase.ClearNonSsCols();
+            Assert.Empty(AppContentBase.m_lstHNonSSTagTID);
+            Assert.Equal(0, AppContentBase.m_MaximumDeviation);
+        }
+
+        [Fact]
+        public void CalcSSDevCountsOnlyCountedTypesAndIncludedSections()
+        {
+            ResetRules();
+            AppContentBase.m_dicSectionIDSection[1] = new SectionSS { SectionID = 1, SectionName = "Main" };
+            AppContentBase.m_dicSectionIDSection[2] = new SectionSS { SectionID = 2, SectionName = "Aside", Excluded = true };
+            // 1 has 3 bad values (2 allowed), 2 is unsteady but of type None, 3 is unsteady in
+            // an excluded section, 4 is unsteady and counts for ramping only, 5 is steady.
+            TagCVTB[] arrTags = { NewTag(1, 1, 0, 1), NewTag(2, 1, 3, 1), NewTag(3, 1, 0, 2), NewTag(4, 1, 2, 1), NewTag(5, 1, 0, 1) };
+            arrTags[2].Excluded = true;
+            Collect(arrTags, (t, c) => t == 0 && c % 3 == 0 ? float.NaN : (t == 4 ? 10 : 10 + 10 * (c % 2)), 9);
+            AppContentBase.m_lstSSDTagTID.AddRange(new[] { "1", "2", "3", "4", "5" });
+            AppContentBase.ReInitSections();
+            foreach (TagCVTB xTag in arrTags)
+            {
+                xTag.CalcSSDev();
+            }
+            AppContentBase.CalcSectionSS();
+
+            // The window of 10 slots holds 9 collections: the empty slot is a bad value too.
+            Assert.Equal(4, arrTags[0].NSSDBadTrendVals);
+            Assert.Equal("B", arrTags[0].SSDQual);
+            Assert.Equal("B", arrTags[1].SSDQual);
+            Assert.Equal(new[] { "2", "3", "4" }, AppContentBase.m_lstSNonSSTagTID.ToArray());
+            Assert.Equal(1, AppContentBase.m_NBadOpt);
+            Assert.Equal(2, AppContentBase.m_NBadRpt);
+            Assert.Equal("OK", AppContentBase.m_SO_Prt);
+            Assert.Equal(2, AppContentBase.m_lstExplanationForSolutionSteadyState.Count);
+            Assert.Equal(3, AppContentBase.m_lstExplanationForRampSteadyState.Count);
+            SectionSS xMain = AppContentBase.m_dicSectionIDSection[1];
+            SectionSS xAside = AppContentBase.m_dicSectionIDSection[2];
+            Assert.Equal(new[] { 1, 2 }, new[] { xMain.NBadOpt, xMain.NBadRpt });
+            Assert.Equal(new[] { 1, 1 }, new[] { xAside.NBadOpt, xAside.NBadRpt });
+            Assert.False(xMain.OptSS || xMain.RampSS || xAside.OptSS);
+
+            int iNeh, iNeavg, iNehor, iNehtd, iNehsd;
+            DataSvrDLLAppContent.GetExlcudedOunt(out iNeh, out iNeavg, out iNehor, out iNehtd, out iNehsd);
+            Assert.Equal(new[] { 1, 0, 0, 0, 1 }, new[] { iNeh, iNeavg, iNehor, iNehtd, iNehsd });
+            string sRes;
+            Assert.Equal("", DataSvrDLLAppContent.GetSectionSSDRpt(out sRes));
+            string[] arrLines = sRes.Split(new[] { "\r\n" }, StringSplitOptions.None);
+            Assert.Equal(3, arrLines.Length);
+            Assert.StartsWith("Main\t", arrLines[1]);
+            Assert.StartsWith("Aside\t", arrLines[2]);
+
+            AppContentBase.m_SSMaxBadTags = 2;
+            AppContentBase.CalcSectionSS();
+            Assert.True(xMain.OptSS && xMain.RampSS);
+            AppContentBase.ReInitSections();
+            Assert.Equal(0, xMain.NBadRpt);
+        }
+
+        [Fact]
+        public void CalcAvgNeedsEnoughGoodValues()
+        {
+            ResetRules();
+            TagCVTB xTag = NewTag(1, 0);
+            xTag.AveragePeriod = 5;
+            Collect(new[] { xTag }, (t, c) => c == 7 ? float.NaN : c, 10);
+            xTag.CalcAvg();
+            // The last 5 slots hold 5, 6, bad, 8, 9.
+            Assert.Equal(0, xTag.AvgQual);
+            Assert.Equal(1, xTag.NAvgBadTrendVals);
+            Assert.Equal(7f, xTag.Average);
+
+            Collect(new[] { xTag }, (t, c) => float.NaN, 2);
+            xTag.CalcAvg();
+            Assert.Equal(1, xTag.AvgQual);
+            Assert.Equal(3, xTag.NAvgBadTrendVals);
+            Assert.Equal(7f, xTag.Average);
+        }
+
+        [Fact]
+        public void FlatLineRuleMarksRepeatedValuesFrozen()
+        {
+            ResetRules();
+            AppContentBase.m_SSFlatLineCount = 3;
+            TagCVTB xTag = NewTag(1, 0);
+            xTag.AveragePeriod = 5;
+            Collect(new[] { xTag }, (t, c) => c < 2 ? c : 5, 5);
+            // Slots 0..4 hold 0, 1, 5, 5, 5(frozen).
+            xTag.CalcAvg();
+            Assert.Equal(0, xTag.NAvgBadTrendVals);
+            xTag.BadFlagFrozenVal = 1;
+            xTag.CalcAvg();
+            Assert.Equal(1, xTag.NAvgBadTrendVals);
+            Assert.Equal(11f / 4, xTag.Average, 4);
+
+            // A missing sample takes the previous slot's value: frozen when that makes three in a
+            // row, bad otherwise; with no previous sample it is bad.
+            xTag.SetHistoricalTrendValueAndQuality(10, 7, 0);
+            Assert.Equal("", xTag.CheckForFrozenValues(11));
+            xTag.SetHistoricalTrendValueAndQuality(20, 8, 0);
+            xTag.SetHistoricalTrendValueAndQuality(21, 8, 0);
+            Assert.Equal("", xTag.CheckForFrozenValues(22));
+            Assert.Equal("", xTag.CheckForFrozenValues(30));
+            Assert.Equal(7f, xTag.GetTrendVal(11));
+            Assert.Equal(8f, xTag.GetTrendVal(22));
+            AppContentBase.m_CurrentTrendID = 22;
+            xTag.BadFlagFrozenVal = 0;
+            xTag.AveragePeriod = 13;
+            xTag.CalcAvg();
+            // Slots 10..22: 7, 7(bad), 8 empty slots, 8, 8, 8(frozen).
+            Assert.Equal(9, xTag.NAvgBadTrendVals);
+            AppContentBase.m_CurrentTrendID = 30;
+            xTag.AveragePeriod = 1;
+            xTag.CalcAvg();
+            Assert.Equal(1, xTag.NAvgBadTrendVals);
+            Assert.NotEqual("", xTag.CheckForFrozenValues(100));
+        }
+
+        [Fact]
+        public void FormulaTagsAreComputedAndAMissingTagMakesThemBad()
+        {
+            ResetRules();
+            string sLog = Path.Combine(Path.GetTempPath(), "ssd_formula_" + Guid.NewGuid().ToString("N") + ".log");
+            TagCVTB xIn = NewTag(1, 0);
+            TagCVTB xOk = NewTag(2, 0);
+            TagCVTB xBad = NewTag(3, 0);
+            xIn.Name = "Feed";
+            xIn.Value = -2.5f;
+            AppContentBase.m_dicTagNameUTID.Clear();
+            AppContentBase.m_dicTagNameUTID["FEED"] = "1";
+            AppContentBase.m_dicTIDFormulaTag.Clear();
+            AppContentBase.m_dicTIDFormulaTag["2"] = "[Feed] * 2 + 1";
+            AppContentBase.m_dicTIDFormulaTag["3"] = "[Feed] + [NoSuchTag]";
+            AppContentBase.m_lstFormulaTID.Clear();
+            AppContentBase.m_lstFormulaTID.AddRange(new[] { "2", "3" });
+            try
+            {
+                AppContentBase.EvaluateAllFormula("0", sLog);
+                Assert.Equal(-4f, xOk.Value);
+                Assert.Equal(0, xOk.ValQual);
+                Assert.Equal(1, xBad.ValQual);
+                Assert.Contains("NoSuchTag", File.ReadAllText(sLog));
+            }
+            finally
+            {
+                File.Delete(sLog);
+            }
+        }
+    }
+}
