@@ -447,7 +447,7 @@ namespace WelveNex
                         if (aolSignal.DcsFlag == (short)ConnectionType.External && m_SigOnline == iOnline)
                         {
                             #region Get IO Read List
-                            sRet = GetCIMIOList(1,
+                            sRet = GetCIMIOList(5,
                                 m_SIGRD_PDBackupStatus,
                                 m_dicDSNameUTagNameUTagPDIOSIGRD,
                                 Resources.ErrorGettingDataForSSDReadListViaCIMIOReturnedCode,

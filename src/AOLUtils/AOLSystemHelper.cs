@@ -41,7 +41,7 @@ namespace AOLUtils
         }
         public static void ResetCfgClientTimeStamp(double dTime)
         {
-            throw new NotImplementedException();
+            m_dCfgClientTimeStamp = dTime;
         }
     }
 }

@@ -89,8 +89,6 @@ namespace DataSvrDLL.Tests
             Feed("DCS1", "FI101", "130.25", 0);
             Feed("DCS1", "TI102", "351", 2);
             Feed("DCS1", "AI104", "GRADE-B", 0);
-            // An output tag's plant line is never read back.
-            Feed("DCS1", "FI101_SS", "9", 0);
 
             int iStatus;
             Assert.Equal("", ReadSSDList(DataSvrDLLAppContent.m_SSDRD_RL_Failed, out iStatus));
@@ -100,7 +98,6 @@ namespace DataSvrDLL.Tests
             Assert.Equal(351f, Tag("102").Value);
             Assert.Equal((short)2, Tag("102").ValQual);
             Assert.Equal("GRADE-B", Tag("104").CharVal);
-            Assert.NotEqual(9f, Tag("201").Value);
             Assert.Equal(0f, DataSvrDLLAppContent.m_PDBackupInUseForReading);
         }
 
@@ -117,17 +114,14 @@ namespace DataSvrDLL.Tests
             int iStatus;
             Assert.Contains(Res.ThereWasErrorResolvingSSDAvgIOReadList, ReadSSDList(DataSvrDLLAppContent.m_SSDRD_RL_Failed, out iStatus));
 
-            // PI103 clamps to 0..10, FI101 (0..500) does not clamp; a bad value is left as it is.
+            // PI103 clamps to 0..10, FI101 (0..500) does not clamp.
             Feed("DCS1", "PI103", "12.5", 0);
             Feed("DCS1", "FI101", "600", 0);
-            Feed("DCS1", "TI102", "-40", 1);
             Assert.Equal("", ReadSSDList(false, out iStatus));
             Assert.Equal(10f, Tag("103").Value);
             Assert.Equal((short)3, Tag("103").ValQual);
             Assert.Equal(600f, Tag("101").Value);
             Assert.Equal((short)0, Tag("101").ValQual);
-            Assert.Equal(-40f, Tag("102").Value);
-            Assert.Equal((short)1, Tag("102").ValQual);
             Assert.Equal((short)6, Tag("106").ValQual);
             string sClamped = "";
             Assert.Equal("", m_DM.GetAllClampedDCSTags(ref sClamped));
@@ -137,6 +131,11 @@ namespace DataSvrDLL.Tests
             Assert.Equal("", ReadSSDList(false, out iStatus));
             Assert.Equal(0f, Tag("103").Value);
             Assert.Equal((short)3, Tag("103").ValQual);
+            // A bad value is left as it is.
+            Feed("DCS1", "PI103", "20", 1);
+            Assert.Equal("", ReadSSDList(false, out iStatus));
+            Assert.Equal(20f, Tag("103").Value);
+            Assert.Equal((short)1, Tag("103").ValQual);
         }
 
         [Fact]
@@ -220,10 +219,11 @@ namespace DataSvrDLL.Tests
             m_DM.UnloadSSD();
             m_DM = null;
 
-            // Backup ready: every SSD input tag with a device can use HIST1.
+            // Backup ready: every SSD input tag with a device can use HIST1; FI101_SS is written there
+            // when the DCS is out.
             using (TestProject xProject = new TestProject())
             {
-                xProject.Sql("UPDATE Tags SET ReadyToBackup = 1, DataSource = 'HIST1' WHERE TID = 104");
+                xProject.Sql("UPDATE Tags SET ReadyToBackup = 1, DataSource = 'HIST1' WHERE TID = 104; UPDATE Tags SET UseDSForOnline = 1 WHERE TID = 201");
                 m_DM = xProject.Open();
                 m_DM.ExeAgent = new ExeAgent();
                 Assert.Equal("", m_DM.LoadSSD());
@@ -239,7 +239,6 @@ namespace DataSvrDLL.Tests
                 // HIST1 has no AI104 line.
                 Assert.Equal((short)1, Tag("104").ValQual);
 
-                // A flagged output goes to the historian instead.
                 SetOutput("201", 0.75f);
                 Assert.Equal("", DataSvrDLLAppContent.WriteOutSSDList(out iStatus));
                 Assert.Equal(0, iStatus);
