@@ -1,14 +1,94 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using AOLUtils;
+using BelneLia.AO.DUtils;
 using WelveNex;
 using Xunit;
+using Res = AOLLocalization.Properties.Resources;
 
 namespace DataSvrDLL.Tests
 {
-    public class SteadyStateTests
+    // The steady-state rules on hand-fed trend rings, then the SSD cycle jobs on the sample project.
+    public class SteadyStateTests : IDisposable
     {
+        // A collection every 1.2 s, an analysis every cycle, a one-minute window (50 slots) that
+        // may miss 48 values, no history backfill (it needs whole minutes) and no flat-line rule.
+        private const string FastSetup = "UPDATE Setup SET SSColFreq = 0.02, SSCalcFreq = 0.02, SSCycleTol = 100, SSResFreq = 100, " +
+            "SSMaxBADVALues = 48, SSFlatLineCount = 0; UPDATE Tags SET ReadyToBackup = 0; " +
+            "UPDATE Tags SET SSTimeSpan = 1 WHERE SSTimeSpan > 0; UPDATE Tags SET AveragePeriod = 1 WHERE ShouldHaveAverage = 1;";
+
+        private TestProject m_Project;
+        private DMaster m_DM;
+
+        private class ExeAgent : IAOLExeAgent
+        {
+            public void EndExe()
+            {
+            }
+        }
+
+        public void Dispose()
+        {
+            if (m_DM != null)
+            {
+                m_DM.StopSSD();
+                m_DM.UnloadSSD();
+            }
+            if (m_Project != null)
+            {
+                m_Project.Dispose();
+            }
+        }
+
+        private void Load(string sSql)
+        {
+            m_Project = new TestProject();
+            m_Project.Sql(sSql);
+            DataSvrDLLAppContent.m_StatisticsInitialized = false;
+            m_DM = m_Project.Open();
+            m_DM.ExeAgent = new ExeAgent();
+            Assert.Equal("", m_DM.LoadSSD());
+        }
+
+        // The cycle thread writes the same file: both sides hold the list I/O lock.
+        private void Feed(string sSource, string sTag, string sValue, DateTime dtTime)
+        {
+            lock (Lstio.monitorSyncObject)
+            {
+                File.AppendAllText(m_Project.PlantFile(sSource), sTag + "\t" + dtTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) +
+                    "\t" + sValue + "\t0" + Environment.NewLine);
+            }
+        }
+
+        // The value and quality of each DCS1 line of the tag, oldest first.
+        private string[] Written(string sTag)
+        {
+            lock (Lstio.monitorSyncObject)
+            {
+                return File.ReadAllLines(m_Project.PlantFile("DCS1")).Select(s => s.Split('\t'))
+                    .Where(a => a[0] == sTag).Select(a => a[2] + "/" + a[3]).ToArray();
+            }
+        }
+
+        private static void WaitFor(Func<bool> fnDone)
+        {
+            DateTime dtEnd = DateTime.Now.AddSeconds(40);
+            while (!fnDone())
+            {
+                Assert.True(DateTime.Now < dtEnd, "timed out");
+                Thread.Sleep(50);
+            }
+        }
+
+        private string InTop(string sFileName)
+        {
+            return Path.Combine(m_Project.TopDir, sFileName);
+        }
+
         // The rule tests: a ring of 100 one-minute slots and no project loaded.
         private static void ResetRules()
         {
@@ -245,6 +325,38 @@ namespace DataSvrDLL.Tests
             {
                 File.Delete(sLog);
             }
+        }
+
+        [Fact]
+        public void StartSSDCyclesJudgeTheFlatAndTheSteppingTagAndWriteTheResults()
+        {
+            Load(FastSetup);
+            Feed("DCS1", "APO_SSPRINT", "1", DateTime.Now);
+            Assert.Equal("", m_DM.StartSSD());
+            WaitFor(() => AppContentBase.m_CurrentTrendCount >= 2);
+            Feed("DCS1", "TI102", "450", DateTime.Now);
+            // FI101 stays at 120.5 (heuristic); TI102 (statistical, optimization only) steps.
+            WaitFor(() => Written("TI102_SS").Last().EndsWith("/1") && AppContentBase.m_CurrentTrendCount >= 4);
+            WaitFor(() => File.Exists(InTop("SsdStatus.txt")));
+            Assert.Equal("", m_DM.StopSSD());
+            int iCount = AppContentBase.m_CurrentTrendCount;
+            int iLines = Written("APO_SSDETECT").Length;
+
+            Assert.Equal("0/0", Written("FI101_SS").Last());
+            Assert.Equal("120.5/0", Written("FI101_AV").Last());
+            Assert.Equal("0/0", Written("APO_SSDETECT").Last());
+            Assert.Equal("1/0", Written("APO_RMPSSDETECT").Last());
+            Assert.Equal(242f, AppContentBase.m_dicTIDTagCVTB["105"].Value);
+            Assert.Contains("TI102", File.ReadAllText(InTop("SolutionSSDetails.txt")));
+            Assert.Contains(Res.AtSteady_state, File.ReadAllText(InTop("RampSSDetails.txt")));
+            string[] arrTables = File.ReadAllText(InTop("SsdStatus.txt")).Split(new[] { "\r\nTable-\r\n" }, StringSplitOptions.None);
+            Assert.Equal(9, arrTables.Length);
+            Assert.Contains("Reactor\t" + Res.Steady, arrTables[8]);
+            Assert.True(File.Exists(InTop("ssdstats.dat")));
+
+            Thread.Sleep(2500);
+            Assert.Equal(iCount, AppContentBase.m_CurrentTrendCount);
+            Assert.Equal(iLines, Written("APO_SSDETECT").Length);
         }
     }
 }
