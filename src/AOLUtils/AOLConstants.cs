@@ -22,25 +22,26 @@ namespace AOLUtils
         public const short AOLSigReadIO = 1;
         public const short AOLSigWriteIO = 2;
 
-        // Slots of PullInfoFromDataServer's signal value array, in the order it fills them.
-        public const int Index_DS_Data_SigSSPrint = 0;
-        public const int Index_DS_Data_SigResolveSS = 1;
-        public const int Index_DS_Data_SigForceSS = 2;
-        public const int Index_DS_Data_SigApoWakeUp = 3;
-        public const int Index_DS_Data_SigReadSup = 4;
-        public const int Index_DS_Data_SigWriteSup = 5;
-        public const int Index_DS_Data_SigRmpOnOff = 6;
-        public const int Index_DS_Data_SigOptDate = 7;
-        public const int Index_DS_Data_SigOptTime = 8;
-        public const int Index_DS_Data_SigFullDate = 9;
-        public const int Index_DS_Data_SigFullTime = 10;
-        public const int Index_DS_Data_SigRmpDate = 11;
-        public const int Index_DS_Data_SigRmpTime = 12;
-        public const int Index_DS_Data_SigApoStatus = 13;
-        public const int Index_DS_Data_SteadyState = 14;
-        public const int Index_DS_Data_RampSS = 15;
-        public const int Index_DS_Data_DoXMLForAW = 16;
-        public const int Index_DS_Data_PDBackInUseForReading = 17;
+        // Slots of PullInfoFromDataServer's signal value array, in the order it fills them, after the
+        // model-wise status signals of AOLSystemHelper.m_nvcSigNameWithStatID in slots 0-2.
+        public const int Index_DS_Data_SigSSPrint = 3;
+        public const int Index_DS_Data_SigResolveSS = 4;
+        public const int Index_DS_Data_SigForceSS = 5;
+        public const int Index_DS_Data_SigApoWakeUp = 6;
+        public const int Index_DS_Data_SigReadSup = 7;
+        public const int Index_DS_Data_SigWriteSup = 8;
+        public const int Index_DS_Data_SigRmpOnOff = 9;
+        public const int Index_DS_Data_SigOptDate = 10;
+        public const int Index_DS_Data_SigOptTime = 11;
+        public const int Index_DS_Data_SigFullDate = 12;
+        public const int Index_DS_Data_SigFullTime = 13;
+        public const int Index_DS_Data_SigRmpDate = 14;
+        public const int Index_DS_Data_SigRmpTime = 15;
+        public const int Index_DS_Data_SigApoStatus = 16;
+        public const int Index_DS_Data_SteadyState = 17;
+        public const int Index_DS_Data_RampSS = 18;
+        public const int Index_DS_Data_DoXMLForAW = 19;
+        public const int Index_DS_Data_PDBackInUseForReading = 20;
 
         // Names of a variable's tag links (the AOLVar members and Vars columns holding a TID),
         // as the Linktype of its tags in ProcessValues.

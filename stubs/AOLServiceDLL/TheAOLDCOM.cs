@@ -16,7 +16,8 @@ namespace AOLServiceDLL
         // The folder holding one sub-folder per project.
         public static string m_ProjectsFolder = "";
 
-        private readonly Dictionary<string, object> m_dicProjectSSDObj = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        // The data server object last handed in, per project.
+        public readonly Dictionary<string, object> m_dicProjectSSDObj = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
         public TheAOLDCOM()
         {
@@ -37,17 +38,6 @@ namespace AOLServiceDLL
                 m_dicProjectSSDObj[sProjectName] = oSSDObj;
             }
             return "";
-        }
-
-        // The data server object last handed in for the project, or null.
-        public object GetSSDObj(string sProjectName)
-        {
-            object oSSDObj;
-            lock (m_dicProjectSSDObj)
-            {
-                m_dicProjectSSDObj.TryGetValue(sProjectName, out oSSDObj);
-            }
-            return oSSDObj;
         }
 
         public string CreateACopyOfCfgDB(string sProjectName)

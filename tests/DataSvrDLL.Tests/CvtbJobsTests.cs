@@ -8,48 +8,28 @@ using Res = AOLLocalization.Properties.Resources;
 
 namespace DataSvrDLL.Tests
 {
-    // The client jobs that work on the in-memory current value table (CVTB) alone.
+    // The client jobs that work on the in-memory current value table (CVTB) alone, on the sample
+    // project's tags: 101 FI101 numeric DCS tag, 103 PI103 DCS tag with clamp limits, 104 AI104 text
+    // DCS tag, 105 FX105 formula tag, 201 FI101_SS result tag.
     public class CvtbJobsTests : IDisposable
     {
-        private readonly string m_Dir;
+        private readonly TestProject m_P;
         private readonly DMaster m_DM;
 
         public CvtbJobsTests()
         {
-            m_Dir = Path.Combine(Path.GetTempPath(), "CvtbJobs_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(m_Dir, "P1"));
-            m_DM = new DMaster();
-            m_DM.ProjectPath = m_Dir;
-            m_DM.ProjectName = "P1";
-            DataSvrDLLAppContent.ClearTagCols();
-            // TID 1 numeric DCS tag, 2 text tag, 3 numeric tag read from a data source.
-            AddTag(1, "FI101", 2, true);
-            AddTag(2, "TXT1", 4, true);
-            AddTag(3, "TI300", 2, false);
+            m_P = new TestProject();
+            m_DM = m_P.Open();
+            Assert.Equal("", TestProject.LoadConfig());
         }
 
         public void Dispose()
         {
-            DataSvrDLLAppContent.ClearTagCols();
             AppContentBase.m_SteadyState = 0;
             AppContentBase.m_RampSS = 0;
             DataSvrDLLAppContent.m_ResolvingSSD = false;
             ClientAppContent.m_TreatSuspectedAsGood = 0;
-            Directory.Delete(m_Dir, true);
-        }
-
-        private static TagCVTB AddTag(int iTID, string sName, short iType, bool bDCS)
-        {
-            TagCVTB xTag = new TagCVTB { TID = iTID, Name = sName, ValueDataType = iType, TreatedAsDCSTag = bDCS, SSTimeSpan = 30, AveragePeriod = 15,
-                SSMethod = 1, SSType = 2, SSTolDouble = 0.5, UpperLimit = 100, LowerLimit = -5, UpperLimitClampFlag = 1 };
-            string sTID = iTID.ToString();
-            AppContentBase.m_dicTIDTagCVTB[sTID] = xTag;
-            AppContentBase.m_lstTagCVTBTID.Add(sTID);
-            AppContentBase.m_dicTagNameUTID[sName.ToUpper()] = sTID;
-            AppContentBase.m_dicTIDTagInSsd[sTID] = new TagInSsd { TID = iTID, Name = sName, Description = sName + " desc", CIMIODevice = bDCS ? "DCS1" : "",
-                DataSource = "HIS1", UpperLimit = 100, ULimitClampFlag = 1 };
-            AppContentBase.m_lstTIDOfTagInSsd.Add(sTID);
-            return xTag;
+            m_P.Dispose();
         }
 
         private static TagCVTB Tag(string sTID)
@@ -60,29 +40,30 @@ namespace DataSvrDLL.Tests
         [Fact]
         public void TagValueCharValueAndQualitiesAreSetAndRead()
         {
-            Assert.False(m_DM.IsTagValueSet("1"));
-            Assert.Equal((short)6, m_DM.GetTagValQual("1"));
-            Assert.Equal((short)6, m_DM.GetTagSSDQual("1"));
+            Assert.False(m_DM.IsTagValueSet("101"));
+            Assert.Equal((short)6, m_DM.GetTagValQual("101"));
+            Assert.Equal((short)6, m_DM.GetTagSSDQual("101"));
 
-            m_DM.SetTagValue("1", 12.5f);
-            m_DM.SetTagCharVal("2", "open");
-            m_DM.SetTagValQual("1", 0);
-            m_DM.SetTagSSDQual("1", 3);
-            Assert.Equal(12.5f, m_DM.GetTagValue("1"));
-            Assert.Equal("open", m_DM.GetTagCharVal("2"));
-            Assert.Equal((short)0, m_DM.GetTagValQual("1"));
-            Assert.True(m_DM.IsTagValueSet("1"));
-            Assert.Equal("C", Tag("1").SSDQual);
-            Assert.Equal((short)3, m_DM.GetTagSSDQual("1"));
-            m_DM.SetTagSSDQual("1", 42);
-            Assert.Equal((short)1, m_DM.GetTagSSDQual("1"));
+            m_DM.SetTagValue("101", 12.5f);
+            m_DM.SetTagCharVal("104", "open");
+            m_DM.SetTagValQual("101", 0);
+            m_DM.SetTagSSDQual("101", 3);
+            Assert.Equal(12.5f, m_DM.GetTagValue("101"));
+            Assert.Equal("open", m_DM.GetTagCharVal("104"));
+            Assert.Equal((short)0, m_DM.GetTagValQual("101"));
+            Assert.True(m_DM.IsTagValueSet("101"));
+            Assert.Equal("C", Tag("101").SSDQual);
+            Assert.Equal((short)3, m_DM.GetTagSSDQual("101"));
+            m_DM.SetTagSSDQual("101", 42);
+            Assert.Equal((short)1, m_DM.GetTagSSDQual("101"));
 
             // An unknown TID changes nothing and reads as the defaults.
+            int iCount = AppContentBase.m_dicTIDTagCVTB.Count;
             m_DM.SetTagValue("99", 1f);
             m_DM.SetTagCharVal("99", "x");
             m_DM.SetTagValQual("99", 1);
             m_DM.SetTagSSDQual("99", 1);
-            Assert.Equal(3, AppContentBase.m_dicTIDTagCVTB.Count);
+            Assert.Equal(iCount, AppContentBase.m_dicTIDTagCVTB.Count);
             Assert.Equal(0f, m_DM.GetTagValue("99"));
             Assert.Equal("", m_DM.GetTagCharVal("99"));
             Assert.Equal((short)9999, m_DM.GetTagValQual("99"));
@@ -92,48 +73,49 @@ namespace DataSvrDLL.Tests
         [Fact]
         public void GetTagInfoAndSetTagInfo()
         {
-            Tag("1").Value = 7f;
-            Tag("1").ValQual = 2;
-            ITagInfo xInfo = new TagInfo { TID = 1, RequireCfgInfo = true };
+            Tag("101").Value = 7f;
+            Tag("101").ValQual = 2;
+            ITagInfo xInfo = new TagInfo { TID = 101, RequireCfgInfo = true };
             m_DM.GetTagInfo(ref xInfo);
             Assert.Equal(7f, xInfo.FValue);
             Assert.Equal((short)2, xInfo.Qual);
             Assert.Equal("I", xInfo.SsdQual);
-            Assert.Equal(15, xInfo.AveragePeriod);
-            Assert.Equal("FI101 desc", xInfo.Description);
+            Assert.Equal(5, xInfo.AveragePeriod);
+            Assert.Equal("Feed flow", xInfo.Description);
             Assert.Equal("DCS1", xInfo.CIMIODevice);
-            Assert.Equal((short)1, xInfo.ULimitClampFlag);
+            Assert.Equal("HIST1", xInfo.DataSource);
+            Assert.Equal(500d, xInfo.UpperLimit);
 
-            TagInfo xSet = new TagInfo { TID = 1, CharVal = "3.25", Qual = 0 };
+            TagInfo xSet = new TagInfo { TID = 101, CharVal = "3.25", Qual = 0 };
             m_DM.SetTagInfo(ref xSet);
-            Assert.Equal(3.25f, Tag("1").Value);
-            Assert.Equal((short)0, Tag("1").ValQual);
+            Assert.Equal(3.25f, Tag("101").Value);
+            Assert.Equal((short)0, Tag("101").ValQual);
             Assert.Equal((short)2, xSet.ValueDataType);
 
             // A numeric tag given text that is not a number keeps its value and quality.
-            xSet = new TagInfo { TID = 1, CharVal = "abc", Qual = 1 };
+            xSet = new TagInfo { TID = 101, CharVal = "abc", Qual = 1 };
             m_DM.SetTagInfo(ref xSet);
-            Assert.Equal(3.25f, Tag("1").Value);
-            Assert.Equal((short)0, Tag("1").ValQual);
+            Assert.Equal(3.25f, Tag("101").Value);
+            Assert.Equal((short)0, Tag("101").ValQual);
 
-            xSet = new TagInfo { TID = 2, CharVal = "closed", Qual = 0 };
+            xSet = new TagInfo { TID = 104, CharVal = "closed", Qual = 0 };
             m_DM.SetTagInfo(ref xSet);
-            Assert.Equal("closed", Tag("2").CharVal);
-            Assert.True(Tag("2").IsValueSet);
+            Assert.Equal("closed", Tag("104").CharVal);
+            Assert.True(Tag("104").IsValueSet);
         }
 
         [Fact]
         public void GetRunTimeInfo()
         {
-            Tag("3").Value = 4.5f;
-            Tag("3").ValQual = 0;
-            Tag("2").CharVal = "on";
+            Tag("105").Value = 4.5f;
+            Tag("105").ValQual = 0;
+            Tag("104").CharVal = "on";
             double[] arrValue;
             string[] arrCharVal;
             short[] arrQual;
             bool[] arrIsSet;
             string sMisc;
-            Assert.Equal("", m_DM.GetRunTimeInfo(2, new[] { "3", "2" }, out arrValue, out arrCharVal, out arrQual, out arrIsSet, out sMisc));
+            Assert.Equal("", m_DM.GetRunTimeInfo(2, new[] { "105", "104" }, out arrValue, out arrCharVal, out arrQual, out arrIsSet, out sMisc));
             Assert.Equal(new double[] { 4.5, 0 }, arrValue);
             Assert.Equal("on", arrCharVal[1]);
             Assert.Equal(new short[] { 0, 6 }, arrQual);
@@ -145,7 +127,7 @@ namespace DataSvrDLL.Tests
         [Fact]
         public void GetAllRTInfoForEng()
         {
-            TagCVTB xTag = Tag("1");
+            TagCVTB xTag = Tag("101");
             xTag.Value = 2f;
             xTag.ValQual = 0;
             xTag.Average = 1.5f;
@@ -157,7 +139,7 @@ namespace DataSvrDLL.Tests
             short[] arrQual = new short[2], arrAvgQual = new short[2], arrSSQual = new short[2];
             string[] arrCharVal = new string[2];
             string sMisc;
-            Assert.Equal("", m_DM.GetAllRTInfoForEng(new[] { "1", "2" }, ref arrValue, ref arrQual, ref arrAvg, ref arrAvgQual, true,
+            Assert.Equal("", m_DM.GetAllRTInfoForEng(new[] { "101", "104" }, ref arrValue, ref arrQual, ref arrAvg, ref arrAvgQual, true,
                 ref arrDev, ref arrInd, ref arrSSQual, ref arrCharVal, out sMisc));
             Assert.Equal(new float[] { 2f, 0f }, arrValue);
             Assert.Equal(new short[] { 0, 6 }, arrQual);
@@ -171,59 +153,62 @@ namespace DataSvrDLL.Tests
         [Fact]
         public void GetTagAttributes2()
         {
-            Tag("1").Value = 9f;
-            Tag("1").ValQual = 0;
+            Tag("103").Value = 9f;
+            Tag("103").ValQual = 0;
             short[] arrQual = new short[2], arrType = new short[2], arrMeth = new short[2], arrSpan = new short[2], arrAvgP = new short[2], arrSSType = new short[2];
             short[] arrUF = new short[2], arrLF = new short[2], arrFrz = new short[2], arrErr = new short[2];
             double[] arrTrend = new double[2], arrTol = new double[2], arrHF = new double[2], arrLF2 = new double[2], arrUL = new double[2], arrLL = new double[2];
             float[] arrValue = new float[2];
             string[] arrCVal = new string[2];
             short iErr = -1;
-            Assert.Equal("", m_DM.GetTagAttributes2(2, new[] { "NOSUCHTAG", "FI101" }, ref arrQual, ref arrType, ref arrValue, ref arrCVal, ref arrMeth,
+            Assert.Equal("", m_DM.GetTagAttributes2(2, new[] { "NOSUCHTAG", "PI103" }, ref arrQual, ref arrType, ref arrValue, ref arrCVal, ref arrMeth,
                 ref arrSpan, ref arrAvgP, ref arrSSType, ref arrTrend, ref arrTol, ref arrHF, ref arrLF2, ref arrUL, ref arrLL, ref arrUF, ref arrLF,
                 ref arrFrz, ref arrErr, ref iErr));
             Assert.Equal((short)ErrorCode.DLL_OK, iErr);
             Assert.Equal((short)ErrorCode.TagNotInPersistentBase_B, arrErr[0]);
             Assert.Equal((short)ErrorCode.TagInPersistentBase_G, arrErr[1]);
             Assert.Equal(9f, arrValue[1]);
+            Assert.Equal((short)0, arrQual[1]);
             Assert.Equal((short)2, arrType[1]);
-            Assert.Equal((short)30, arrSpan[1]);
-            Assert.Equal((short)2, arrSSType[1]);
+            Assert.Equal((short)10, arrSpan[1]);
+            Assert.Equal((short)5, arrAvgP[1]);
             Assert.Equal(0.5, arrTol[1]);
-            Assert.Equal(-5, arrLL[1]);
-            Assert.Equal((short)1, arrUF[1]);
+            Assert.Equal(0.1, arrHF[1]);
+            Assert.Equal(10d, arrUL[1]);
+            Assert.Equal(new short[] { 0, 1 }, arrUF);
+            Assert.Equal(new short[] { 0, 1 }, arrLF);
         }
 
         [Fact]
         public void InitializeTagValueByTestValueFillsOnlyTagsWithoutAGoodValue()
         {
-            Tag("1").Value = 5f;
-            Tag("1").ValQual = 0;
-            Tag("2").ValQual = 3;
-            Tag("2").Value = 100f;
-            Tag("3").ValQual = 2;
-            Tag("3").Value = 8f;
+            Tag("101").Value = 5f;
+            Tag("101").ValQual = 0;
+            Tag("103").ValQual = 3;
+            Tag("103").Value = 10f;
+            Tag("105").ValQual = 2;
+            Tag("105").Value = 8f;
             var lst = new List<Tuple<string, float, string>>
             {
-                Tuple.Create("1", 50f, "a"), Tuple.Create("2", 60f, "b"), Tuple.Create("3", 70f, "c"), Tuple.Create("99", 1f, "z")
+                Tuple.Create("101", 50f, "a"), Tuple.Create("103", 60f, "b"), Tuple.Create("105", 70f, "c"), Tuple.Create("99", 1f, "z")
             };
             Assert.Equal("", m_DM.InitializeTagValueByTestValue(lst));
             // Good and clamped values stay; a suspect value takes the test value and good quality.
-            Assert.Equal(5f, Tag("1").Value);
-            Assert.Equal(100f, Tag("2").Value);
-            Assert.Equal((short)3, Tag("2").ValQual);
-            Assert.Equal(70f, Tag("3").Value);
-            Assert.Equal("c", Tag("3").CharVal);
-            Assert.Equal((short)0, Tag("3").ValQual);
+            Assert.Equal(5f, Tag("101").Value);
+            Assert.Equal(10f, Tag("103").Value);
+            Assert.Equal((short)3, Tag("103").ValQual);
+            Assert.Equal(70f, Tag("105").Value);
+            Assert.Equal("c", Tag("105").CharVal);
+            Assert.Equal((short)0, Tag("105").ValQual);
 
             // With TreatSuspectedAsGood on, a suspect value counts as good; an initial one does not.
             ClientAppContent.m_TreatSuspectedAsGood = 1;
-            Tag("3").ValQual = 2;
-            Tag("2").ValQual = 6;
+            Tag("105").ValQual = 2;
+            Tag("103").ValQual = 6;
             m_DM.InitializeTagValueByTestValue(lst);
-            Assert.Equal((short)2, Tag("3").ValQual);
-            Assert.Equal(60f, Tag("2").Value);
-            Assert.Equal((short)0, Tag("2").ValQual);
+            Assert.Equal((short)2, Tag("105").ValQual);
+            Assert.Equal(60f, Tag("103").Value);
+            Assert.Equal((short)0, Tag("103").ValQual);
         }
 
         [Fact]
@@ -235,28 +220,28 @@ namespace DataSvrDLL.Tests
             Assert.Equal("", m_DM.GetAllClampedDCSTags(ref sTags));
             Assert.Equal("", sTags);
 
-            Tag("1").SSDQual = "B";
-            Tag("2").SSDQual = "B";
-            Tag("3").SSDQual = "B";
-            AddTag(4, "FI400", 2, true).SSDQual = "B";
-            Tag("4").SSTimeSpan = 0;
-            Tag("2").ValQual = 3;
-            Tag("3").ValQual = 3;
+            // Only DCS tags count, and for steadiness only those with a steady-state time span.
+            foreach (string sTID in new[] { "101", "103", "104", "201" })
+            {
+                Tag(sTID).SSDQual = "B";
+                Tag(sTID).ValQual = 3;
+            }
+            Tag("102").SSDQual = "G";
             m_DM.GetAllNonSteadyDCSTags(ref sTags);
-            Assert.Equal("FI101;TXT1", sTags);
+            Assert.Equal("FI101;PI103", sTags);
             m_DM.GetAllClampedDCSTags(ref sTags);
-            Assert.Equal("TXT1", sTags);
+            Assert.Equal("FI101;PI103;AI104", sTags);
         }
 
         [Fact]
         public void GetSSDFileContentReadsOnlyInsideTheProjectFolder()
         {
             string sTop = AppContentBase.ProjectTopDir;
-            Assert.Equal(Path.Combine(m_Dir, "P1"), sTop);
+            Assert.Equal(m_P.TopDir, sTop);
             Directory.CreateDirectory(Path.Combine(sTop, "Sub"));
             File.WriteAllText(Path.Combine(sTop, "SsdStatus.txt"), "status");
             File.WriteAllText(Path.Combine(sTop, "Sub", "a.txt"), "in sub");
-            File.WriteAllText(Path.Combine(m_Dir, "secret.txt"), "outside");
+            File.WriteAllText(Path.Combine(m_P.ProjectsDir, "secret.txt"), "outside");
             string sContent;
             Assert.True(m_DM.GetSSDFileContent("", "SsdStatus.txt", out sContent));
             Assert.Equal("status", sContent);

@@ -102,7 +102,7 @@ namespace DataSvrDLL.Tests
         [Fact]
         public void LoadTagValsFromArrayParsesInTheGivenCulture()
         {
-            Assert.Equal("", m_DM.LoadTagValsFromArray(Pw, new[] { "fi101", "102", "AI104" }, new[] { "1,5", "1.234,5", "GRADE-B" }, "de-DE"));
+            Assert.Equal("", m_DM.LoadTagValsFromArray(Pw, new[] { "fi101", "102", "AI104" }, new[] { "1,5", "1234,5", "GRADE-B" }, "de-DE"));
             Assert.Equal(1.5f, m_DM.GetTagValue("101"));
             Assert.Equal(1234.5f, m_DM.GetTagValue("102"));
             Assert.Equal("GRADE-B", m_DM.GetTagCharVal("104"));

@@ -107,7 +107,7 @@ namespace DataSvrDLL.Tests
 
             Assert.Equal("fr-FR", L10nUtils.ServerUICulture.Name);
             Assert.Equal("fr-FR", Thread.CurrentThread.CurrentUICulture.Name);
-            Assert.Same(m_DM, m_Svc.GetSSDObj(m_Project.Name));
+            Assert.Same(m_DM, m_Svc.m_dicProjectSSDObj[m_Project.Name]);
         }
 
         [Fact]

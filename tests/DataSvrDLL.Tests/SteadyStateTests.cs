@@ -44,10 +44,17 @@ namespace DataSvrDLL.Tests
             }
         }
 
-        private void Load(string sSql)
+        private void Load(string sSql, Action fnBeforeLoad = null)
         {
             m_Project = new TestProject();
-            m_Project.Sql(sSql);
+            if (sSql != "")
+            {
+                m_Project.Sql(sSql);
+            }
+            if (fnBeforeLoad != null)
+            {
+                fnBeforeLoad();
+            }
             DataSvrDLLAppContent.m_StatisticsInitialized = false;
             m_DM = m_Project.Open();
             m_DM.ExeAgent = new ExeAgent();
@@ -74,12 +81,27 @@ namespace DataSvrDLL.Tests
             }
         }
 
+        // The request signals kept by the data server itself (no CIM-IO device), set by a client.
+        private const string ClientSignals = " UPDATE Tags SET CIMIODevice = '' WHERE TagName IN ('APO_FORCESS', 'APO_INITSS');";
+
+        private void SetSignal(string sSigName)
+        {
+            int iStatus;
+            m_DM.SigPut(sSigName, 1, out iStatus);
+            Assert.Equal(0, iStatus);
+        }
+
+        private static string DebugDump()
+        {
+            string sTop = AppContentBase.ProjectTopDir;
+            return "\n" + File.ReadAllText(Path.Combine(sTop, "Plant", "DCS1.txt")) + "\n----\n" + (File.Exists(AppContentBase.m_fnSSDLog) ? File.ReadAllText(AppContentBase.m_fnSSDLog) : "");
+        }
         private static void WaitFor(Func<bool> fnDone)
         {
             DateTime dtEnd = DateTime.Now.AddSeconds(40);
             while (!fnDone())
             {
-                Assert.True(DateTime.Now < dtEnd, "timed out");
+                Assert.True(DateTime.Now < dtEnd, "timed out" + DebugDump());
                 Thread.Sleep(50);
             }
         }
@@ -337,7 +359,8 @@ namespace DataSvrDLL.Tests
             Feed("DCS1", "TI102", "450", DateTime.Now);
             // FI101 stays at 120.5 (heuristic); TI102 (statistical, optimization only) steps.
             WaitFor(() => Written("TI102_SS").Last().EndsWith("/1") && AppContentBase.m_CurrentTrendCount >= 4);
-            WaitFor(() => File.Exists(InTop("SsdStatus.txt")));
+            // The statistics are saved every fifth analysis.
+            WaitFor(() => File.Exists(InTop("SsdStatus.txt")) && File.Exists(InTop("ssdstats.dat")));
             Assert.Equal("", m_DM.StopSSD());
             int iCount = AppContentBase.m_CurrentTrendCount;
             int iLines = Written("APO_SSDETECT").Length;
@@ -351,12 +374,113 @@ namespace DataSvrDLL.Tests
             Assert.Contains(Res.AtSteady_state, File.ReadAllText(InTop("RampSSDetails.txt")));
             string[] arrTables = File.ReadAllText(InTop("SsdStatus.txt")).Split(new[] { "\r\nTable-\r\n" }, StringSplitOptions.None);
             Assert.Equal(9, arrTables.Length);
-            Assert.Contains("Reactor\t" + Res.Steady, arrTables[8]);
-            Assert.True(File.Exists(InTop("ssdstats.dat")));
+            Assert.Contains("Reactor\t" + Res.NotSteady + "\t" + Res.Steady + "\t" + Res.No, arrTables[8]);
+            Assert.Contains("Column\t" + Res.Steady + "\t" + Res.Steady + "\t" + Res.Yes, arrTables[8]);
 
             Thread.Sleep(2500);
             Assert.Equal(iCount, AppContentBase.m_CurrentTrendCount);
             Assert.Equal(iLines, Written("APO_SSDETECT").Length);
+        }
+
+        [Fact]
+        public void GetTrendValsForTagsReturnsTheTrendOfTheTrendableTags()
+        {
+            string[] arrNames = new string[2];
+            string[] arrTIDs = { "101", "102" };
+            float[] arrVals;
+            float fCalcFreq;
+            string sTID;
+            Load(FastSetup);
+            Assert.Equal(Res.DataAreNotReadyYetPleaseTryAgainLater, m_DM.GetTrendValsForTags(2, ref arrNames, ref arrTIDs, out arrVals, out fCalcFreq));
+            Assert.False(m_DM.IsTagTrended("101"));
+            Assert.Equal("", m_DM.StartSSD());
+            WaitFor(() => AppContentBase.m_CurrentTrendCount >= 1);
+            Feed("DCS1", "TI102", "400", DateTime.Now);
+            WaitFor(() => AppContentBase.m_CurrentTrendCount >= 3);
+            Assert.Equal("", m_DM.StopSSD());
+
+            Assert.Equal("", m_DM.GetTrendValsForTags(2, ref arrNames, ref arrTIDs, out arrVals, out fCalcFreq));
+            int iN = AppContentBase.m_dicTIDTagCVTB["101"].m_TrendValueCount;
+            Assert.Equal(2 * iN, arrVals.Length);
+            Assert.Equal(new[] { "FI101", "TI102" }, arrNames);
+            Assert.Equal(0.02f, fCalcFreq);
+            Assert.All(arrVals.Take(iN), f => Assert.Equal(120.5f, f));
+            Assert.Equal(350.2f, arrVals[iN]);
+            Assert.Equal(400f, arrVals.Last());
+
+            // Numeric tags that keep a trend can be trended; the string tag and an output tag not.
+            Assert.True(m_DM.IsTagTrended("101"));
+            Assert.False(m_DM.IsTagTrended("104"));
+            Assert.Equal(new short[] { 1, 1, 0, 0 }, new[] { "101", "105", "104", "201" }.Select(s => m_DM.TagCanBeTrended(s)).ToArray());
+            Assert.Equal(1, m_DM.TagCanBeTrendedByTagName("FI101", out sTID));
+            Assert.Equal("101", sTID);
+            Assert.Equal(0, m_DM.TagCanBeTrendedByTagName("NOSUCHTAG", out sTID));
+        }
+
+        [Fact]
+        public void SigForceSSForcesASteadyResultAndIsWrittenBackAsZero()
+        {
+            // Analyses only when forced; with one sample in a window of 50 every tag is bad.
+            Load(FastSetup + " UPDATE Setup SET SSCalcFreq = 1, SSMaxBADVALues = 2;" + ClientSignals);
+            int iDetects = Written("APO_SSDETECT").Length;
+            float fForce = -1;
+            SetSignal("SigForceSS");
+            Assert.Equal("", m_DM.StartSSD());
+            WaitFor(() => Written("APO_SSDETECT").Length > iDetects);
+            WaitFor(() => AppContentBase.m_CurrentTrendCount >= 3);
+            Assert.Equal("", m_DM.StopSSD());
+
+            // One forced analysis only, steady although both counted tags are bad.
+            Assert.Equal(2, AppContentBase.m_NBadOpt);
+            Assert.Equal(new[] { "1/0" }, Written("APO_SSDETECT").Skip(iDetects).ToArray());
+            Assert.Equal("", m_DM.GetSigVal("SigForceSS", ref fForce));
+            Assert.Equal(0f, fForce);
+        }
+
+        [Fact]
+        public void SigInitSSFlushesTheCollectedData()
+        {
+            Load(FastSetup + ClientSignals);
+            TagCVTB xTag = AppContentBase.m_dicTIDTagCVTB["101"];
+            Assert.Equal("", m_DM.StartSSD());
+            WaitFor(() => xTag.m_TrendValueCount >= 3);
+            SetSignal("SigInitSS");
+            WaitFor(() => AppContentBase.m_CurrentTrendID == -1);
+            Assert.Equal(0, xTag.m_TrendValueCount);
+            Assert.Equal(0f, xTag.GetTrendVal(0));
+            // The request is served once: collection goes on.
+            WaitFor(() => xTag.m_TrendValueCount >= 2);
+            Assert.Equal("", m_DM.StopSSD());
+            float fInit = -1;
+            Assert.Equal("", m_DM.GetSigVal("SigInitSS", ref fInit));
+            Assert.Equal(0f, fInit);
+        }
+
+        [Fact]
+        public void LoadBackfillsTheTrendFromTheHistorian()
+        {
+            // The sample project collects every whole minute; FI101's historian has the last half
+            // hour, one sample a minute (value 100 + minutes ago).
+            DateTime dtMinute = DateTime.Now;
+            dtMinute = dtMinute.AddTicks(-(dtMinute.Ticks % TimeSpan.TicksPerMinute));
+            Load("", () =>
+            {
+                for (int k = 30; k >= 0; k--)
+                {
+                    Feed("HIST1", "FI101", (100 + k).ToString(CultureInfo.InvariantCulture), dtMinute.AddMinutes(-k));
+                }
+            });
+
+            // The window (10 minutes) plus one and 15 minutes more, ending at the load's whole
+            // minute in the ring's last slot, where the first cycle continues at slot 0.
+            TagCVTB xTag = AppContentBase.m_dicTIDTagCVTB["101"];
+            int iLast = AppContentBase.m_NumDataPoints - 1;
+            int iLate = (int)(DataSvrDLLAppContent.m_TimeOfLastDataServerReading - dtMinute).TotalMinutes;
+            Assert.Equal(-1, AppContentBase.m_CurrentTrendID);
+            Assert.Equal(26, xTag.m_TrendValueCount);
+            Assert.Equal(new[] { 100f, 100 + Math.Max(0, 1 - iLate), 125 - iLate },
+                new[] { xTag.GetTrendVal(iLast), xTag.GetTrendVal(iLast - 1), xTag.GetTrendVal(iLast - 25) });
+            Assert.Equal(0, AppContentBase.m_dicTIDTagCVTB["102"].m_TrendValueCount);
         }
     }
 }
