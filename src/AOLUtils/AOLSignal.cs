@@ -12,11 +12,12 @@ namespace AOLUtils
     {
         // The signals the data server knows: upper-case name -> (name, default value, source flag,
         // model-wise).
-        // Source flag D: read from the DCS; B: read from the DCS and also set by the data server;
-        // A: written out by the data server (write-back).
+        // Source flag D (or B): read from the DCS; A: written out by the data server (write-back).
+        // The request signals (SigInitSS, SigForceSS, SigResolveSS) are A: a client sets them and
+        // the cycle writes them back as 0 once served.
         public static readonly Dictionary<string, Tuple<string, float, string, bool>> m_dicSigNameUDef = NewSigDefs(
-            "SigInitSS", 0f, "B", false, "SigSSPrint", 0f, "D", false, "SigForceSS", 0f, "B", false,
-            "SigResolveSS", 0f, "B", false, "SigWriteSup", 0f, "D", false, "SigReadSup", 0f, "D", false,
+            "SigInitSS", 0f, "A", false, "SigSSPrint", 0f, "D", false, "SigForceSS", 0f, "A", false,
+            "SigResolveSS", 0f, "A", false, "SigWriteSup", 0f, "D", false, "SigReadSup", 0f, "D", false,
             "SigApoWakeUp", 0f, "D", false, "SigApoStatus", 0f, "D", false, "SigSSDetect", 0f, "A", false,
             "SigRmpSSDetect", 0f, "A", false, "SigRunMode", 0f, "A", false, "SigPcntSSLast24", 0f, "A", false,
             "SigPcntSSCurMon", 0f, "A", false, "SigPcntSSLastMon", 0f, "A", false,

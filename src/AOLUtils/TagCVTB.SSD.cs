@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using AOLLocalization.Properties;
 
@@ -268,13 +267,10 @@ namespace AOLUtils
                 SsdIndicator = SSTolDouble > 0 ? (float)(SSDev / SSTolDouble) : 0;
                 bHDev = SSDev > SSTolDouble;
                 bTrend = Math.Abs(Trend) > SSTrendTol;
-                if (bHDev)
+                if (bHDev || bTrend)
                 {
-                    sWhy = string.Format("{0}: heuristic deviation {1} exceeds its tolerance {2}.", Name, SSDev, SSTolDouble);
-                }
-                if (bTrend)
-                {
-                    sWhy += (sWhy == "" ? Name + ":" : "") + string.Format(" heuristic trend {0} exceeds its tolerance {1}.", Trend, SSTrendTol);
+                    sWhy = string.Format("{0}: heuristic deviation {1} (tolerance {2}), trend {3} (tolerance {4}).",
+                        Name, SSDev, SSTolDouble, Trend, SSTrendTol);
                 }
             }
             else if (SSMethod == 1)

@@ -91,17 +91,22 @@ namespace DataSvrDLL.Tests
             Assert.Equal(0, iStatus);
         }
 
-        private static string DebugDump()
+        // What a wait that timed out leaves to read: the plant's DCS file and the SSD log.
+        private static string PlantAndLog()
         {
-            string sTop = AppContentBase.ProjectTopDir;
-            return "\n" + File.ReadAllText(Path.Combine(sTop, "Plant", "DCS1.txt")) + "\n----\n" + (File.Exists(AppContentBase.m_fnSSDLog) ? File.ReadAllText(AppContentBase.m_fnSSDLog) : "");
+            lock (Lstio.monitorSyncObject)
+            {
+                return "\n" + File.ReadAllText(PlantFile.FilePathName("DCS1")) + "\n" +
+                    (File.Exists(AppContentBase.m_fnSSDLog) ? File.ReadAllText(AppContentBase.m_fnSSDLog) : "");
+            }
         }
+
         private static void WaitFor(Func<bool> fnDone)
         {
             DateTime dtEnd = DateTime.Now.AddSeconds(40);
             while (!fnDone())
             {
-                Assert.True(DateTime.Now < dtEnd, "timed out" + DebugDump());
+                Assert.True(DateTime.Now < dtEnd, "timed out" + PlantAndLog());
                 Thread.Sleep(50);
             }
         }
@@ -109,6 +114,21 @@ namespace DataSvrDLL.Tests
         private string InTop(string sFileName)
         {
             return Path.Combine(m_Project.TopDir, sFileName);
+        }
+
+        private string ReadWhole(string sFileName)
+        {
+            try
+            {
+                using (StreamReader xReader = new StreamReader(new FileStream(InTop(sFileName), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
+                {
+                    return xReader.ReadToEnd();
+                }
+            }
+            catch (IOException)
+            {
+                return "";
+            }
         }
 
         // The rule tests: a ring of 100 one-minute slots and no project loaded.
@@ -359,8 +379,18 @@ namespace DataSvrDLL.Tests
             Feed("DCS1", "TI102", "450", DateTime.Now);
             // FI101 stays at 120.5 (heuristic); TI102 (statistical, optimization only) steps.
             WaitFor(() => Written("TI102_SS").Last().EndsWith("/1") && AppContentBase.m_CurrentTrendCount >= 4);
-            // The statistics are saved every fifth analysis.
-            WaitFor(() => File.Exists(InTop("SsdStatus.txt")) && File.Exists(InTop("ssdstats.dat")));
+            // The cycle rewrites its files while it runs: read them whole before stopping it. The
+            // statistics are saved every fifth analysis.
+            string sSolution = "", sRamp = "";
+            string[] arrTables = null;
+            WaitFor(() =>
+            {
+                sSolution = ReadWhole("SolutionSSDetails.txt");
+                sRamp = ReadWhole("RampSSDetails.txt");
+                arrTables = ReadWhole("SsdStatus.txt").Split(new[] { "\r\nTable-\r\n" }, StringSplitOptions.None);
+                return sSolution.Contains("TI102") && sRamp.Contains(Res.AtSteady_state) && arrTables.Length == 9
+                    && arrTables[8].Contains("Column") && File.Exists(InTop("ssdstats.dat"));
+            });
             Assert.Equal("", m_DM.StopSSD());
             int iCount = AppContentBase.m_CurrentTrendCount;
             int iLines = Written("APO_SSDETECT").Length;
@@ -370,10 +400,7 @@ namespace DataSvrDLL.Tests
             Assert.Equal("0/0", Written("APO_SSDETECT").Last());
             Assert.Equal("1/0", Written("APO_RMPSSDETECT").Last());
             Assert.Equal(242f, AppContentBase.m_dicTIDTagCVTB["105"].Value);
-            Assert.Contains("TI102", File.ReadAllText(InTop("SolutionSSDetails.txt")));
-            Assert.Contains(Res.AtSteady_state, File.ReadAllText(InTop("RampSSDetails.txt")));
-            string[] arrTables = File.ReadAllText(InTop("SsdStatus.txt")).Split(new[] { "\r\nTable-\r\n" }, StringSplitOptions.None);
-            Assert.Equal(9, arrTables.Length);
+            Assert.DoesNotContain("FI101", sSolution);
             Assert.Contains("Reactor\t" + Res.NotSteady + "\t" + Res.Steady + "\t" + Res.No, arrTables[8]);
             Assert.Contains("Column\t" + Res.Steady + "\t" + Res.Steady + "\t" + Res.Yes, arrTables[8]);
 
