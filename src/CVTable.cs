@@ -19,16 +19,16 @@ namespace WelveNex
             List<string> lstMissingTID = new List<string>();
             try
             {
-                foreach (string sTID in (sTIDs ?? "").Split(new string[] { AOLUtils.AOLConstants.StringSemicolon }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (string sTID in (sTIDs ?? "").Split(new string[] { AOLConstants.StringSemicolon }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    if (!AOLUtils.AppContentBase.m_dicTIDTagCVTB.ContainsKey(sTID.Trim()))
+                    if (!AppContentBase.m_dicTIDTagCVTB.ContainsKey(sTID.Trim()))
                     {
                         lstMissingTID.Add(sTID.Trim());
                     }
                 }
                 if (lstMissingTID.Count > 0)
                 {
-                    sMsg = string.Format(AOLLocalization.Properties.Resources.DoesNotContainTagName, "CVTB", string.Join(AOLUtils.AOLConstants.StringSemicolon, lstMissingTID));
+                    sMsg = string.Format(AOLLocalization.Properties.Resources.DoesNotContainTagName, "CVTB", string.Join(AOLConstants.StringSemicolon, lstMissingTID));
                 }
             }
             catch (Exception ex)
@@ -37,7 +37,7 @@ namespace WelveNex
             }
             if (sMsg != "")
             {
-                sMsg += "\r\nRoutine=" + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+                sMsg += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
             }
             return sMsg;
         }
@@ -92,11 +92,11 @@ namespace WelveNex
         {
             string sMsg = "";
             string sVal;
-            string sSep = AOLUtils.AOLConstants.StringSemicolon;
+            string sSep = AOLConstants.StringSemicolon;
             StringBuilder sbContent = new StringBuilder();
             System.Text.RegularExpressions.Regex rxName = null;
             CultureInfo xCulture = CultureInfo.CurrentCulture;
-            AOLUtils.TagCVTB xTagCVTB;
+            TagCVTB xTagCVTB;
 
             sFileContent = "";
             try
@@ -114,9 +114,9 @@ namespace WelveNex
                 }
                 // The first line names the culture of the numbers (read back by StringUtils.ExtractContentAndCulture).
                 sbContent.Append("Culture=" + xCulture.Name + "\r\n");
-                foreach (string sTID in AOLUtils.AppContentBase.m_lstTagCVTBTID)
+                foreach (string sTID in AppContentBase.m_lstTagCVTBTID)
                 {
-                    xTagCVTB = AOLUtils.AppContentBase.m_dicTIDTagCVTB[sTID];
+                    xTagCVTB = AppContentBase.m_dicTIDTagCVTB[sTID];
                     if ((rxName != null && !rxName.IsMatch(xTagCVTB.Name)) || (iTagTypeFilter != 0 && xTagCVTB.TagType != iTagTypeFilter))
                     {
                         continue;
@@ -126,7 +126,7 @@ namespace WelveNex
                     {
                         continue;
                     }
-                    if (xTagCVTB.ValueDataType == (short)AOLUtils.TagDataType.String)
+                    if (xTagCVTB.ValueDataType == (short)TagDataType.String)
                     {
                         sVal = xTagCVTB.CharVal;
                     }
@@ -137,7 +137,7 @@ namespace WelveNex
                     sbContent.Append(xTagCVTB.Name + sSep + sVal);
                     if (bForProjectExport)
                     {
-                        sbContent.Append(sSep + AOLUtils.QualUtils.QualInt2C(xTagCVTB.ValQual));
+                        sbContent.Append(sSep + QualUtils.QualInt2C(xTagCVTB.ValQual));
                     }
                     sbContent.Append("\r\n");
                 }
@@ -147,7 +147,7 @@ namespace WelveNex
                     goto L0;
                 }
                 // The dump goes to TagValsDump.txt in the project folder: LoadTagValsFromFile(sPw, "TagValsDump.txt") reads it back.
-                sMsg = AOLUtils.FileFolderUtils.PutFileContent(System.IO.Path.Combine(AOLUtils.AppContentBase.ProjectTopDir, "TagValsDump.txt"), sbContent.ToString());
+                sMsg = FileFolderUtils.PutFileContent(Path.Combine(AppContentBase.ProjectTopDir, "TagValsDump.txt"), sbContent.ToString());
                 if (sMsg == "" && bDisplayResults)
                 {
                     sFileContent = sbContent.ToString();
@@ -160,7 +160,7 @@ namespace WelveNex
         L0:
             if (sMsg != "")
             {
-                sMsg += "\r\nRoutine=" + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+                sMsg += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
             }
             return sMsg;
         }
@@ -170,7 +170,7 @@ namespace WelveNex
             string sTID;
             List<string> lstProblem = new List<string>();
             CultureInfo xCulture;
-            AOLUtils.TagCVTB xTagCVTB;
+            TagCVTB xTagCVTB;
 
             try
             {
@@ -184,15 +184,15 @@ namespace WelveNex
                 {
                     // An entry is a TID or a tag name.
                     sTID = arrS0[i].Trim();
-                    if (!AOLUtils.AppContentBase.m_dicTIDTagCVTB.ContainsKey(sTID) && !AOLUtils.AppContentBase.m_dicTagNameUTID.TryGetValue(sTID.ToUpperInvariant(), out sTID))
+                    if (!AppContentBase.m_dicTIDTagCVTB.ContainsKey(sTID) && !AppContentBase.m_dicTagNameUTID.TryGetValue(sTID.ToUpperInvariant(), out sTID))
                     {
                         lstProblem.Add(string.Format(AOLLocalization.Properties.Resources.DoesNotContainTagName, "CVTB", arrS0[i]));
                         continue;
                     }
-                    xTagCVTB = AOLUtils.AppContentBase.m_dicTIDTagCVTB[sTID];
+                    xTagCVTB = AppContentBase.m_dicTIDTagCVTB[sTID];
                     try
                     {
-                        if (xTagCVTB.ValueDataType == (short)AOLUtils.TagDataType.String)
+                        if (xTagCVTB.ValueDataType == (short)TagDataType.String)
                         {
                             xTagCVTB.CharVal = arrS1[i];
                         }
@@ -200,11 +200,11 @@ namespace WelveNex
                         {
                             xTagCVTB.Value = float.Parse(arrS1[i], NumberStyles.Float, xCulture);
                         }
-                        xTagCVTB.ValQual = (short)AOLUtils.DataQuality.Good;
+                        xTagCVTB.ValQual = (short)DataQuality.Good;
                     }
                     catch (FormatException ex)
                     {
-                        lstProblem.Add(arrS0[i] + AOLUtils.AOLConstants.StringSemicolon + arrS1[i] + ": " + ex.Message);
+                        lstProblem.Add(arrS0[i] + AOLConstants.StringSemicolon + arrS1[i] + ": " + ex.Message);
                     }
                 }
                 sMsg = string.Join("\r\n", lstProblem);
@@ -216,16 +216,16 @@ namespace WelveNex
         L0:
             if (sMsg != "")
             {
-                sMsg += "\r\nRoutine=" + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+                sMsg += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
             }
             return sMsg;
         }
         public static string GetAllRTInfo(out string sTIDs, out string sTagVals, out string sQualities, out string sAvgVals, out string sAvgQuals, out string sSSDevs, out string sSSIndicators, out string sSSQuals, out string sCharVals, out bool bLocked)
         {
             string sMsg = "";
-            string sSep = AOLUtils.AOLConstants.StringSemicolon;
+            string sSep = AOLConstants.StringSemicolon;
             CultureInfo xInv = CultureInfo.InvariantCulture;
-            AOLUtils.TagCVTB xTagCVTB;
+            TagCVTB xTagCVTB;
             string[] arrItem;
             List<string>[] arrLst = new List<string>[9];
 
@@ -244,9 +244,9 @@ namespace WelveNex
                     arrLst[i] = new List<string>();
                 }
                 // One semicolon-separated list per item, in CVTB order; numbers in the invariant culture.
-                foreach (string sTID in AOLUtils.AppContentBase.m_lstTagCVTBTID)
+                foreach (string sTID in AppContentBase.m_lstTagCVTBTID)
                 {
-                    xTagCVTB = AOLUtils.AppContentBase.m_dicTIDTagCVTB[sTID];
+                    xTagCVTB = AppContentBase.m_dicTIDTagCVTB[sTID];
                     arrItem = new string[] { sTID, xTagCVTB.Value.ToString("R", xInv), xTagCVTB.ValQual.ToString(xInv), xTagCVTB.Average.ToString("R", xInv),
                                              xTagCVTB.AvgQual.ToString(xInv), xTagCVTB.SSDev.ToString("R", xInv), xTagCVTB.SsdIndicator.ToString("R", xInv),
                                              xTagCVTB.SSDQual, xTagCVTB.CharVal };
@@ -272,7 +272,7 @@ namespace WelveNex
         L0:
             if (sMsg != "")
             {
-                sMsg += "\r\nRoutine=" + System.Reflection.MethodBase.GetCurrentMethod().ReflectedType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name;
+                sMsg += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
             }
             return sMsg;
         }

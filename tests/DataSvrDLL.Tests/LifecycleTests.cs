@@ -128,9 +128,9 @@ namespace DataSvrDLL.Tests
 
             Assert.Equal(38, AppContentBase.m_dicTIDTagCVTB.Count);
             Assert.Equal(14, DataSvrDLLAppContent.m_dicPWSigNameTID.Count);
-            // The signals the data server owns get their initial values: run mode, SS flags.
+            // The signals the data server owns get their initial values: requests, run mode, SS flags.
             string[] arrWritten = PlantLines().Skip(iPlantLines).Select(s => s.Split('\t')[0] + "=" + s.Split('\t')[2]).ToArray();
-            Assert.Equal(new[] { "APO_RMPSSDETECT=0", "APO_RUNMODE=0", "APO_SSDETECT=0" }, arrWritten.OrderBy(s => s));
+            Assert.Equal(new[] { "APO_FORCESS=0", "APO_INITSS=0", "APO_RESOLVESS=0", "APO_RMPSSDETECT=0", "APO_RUNMODE=0", "APO_SSDETECT=0" }, arrWritten.OrderBy(s => s));
 
             // A second load finds it loaded and does nothing.
             DataSvrDLLAppContent.m_ConfigScanTime = "first";
