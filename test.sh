@@ -7,7 +7,9 @@ if ! command -v mono >/dev/null 2>&1 || [ ! -f /usr/lib/mono/4.5/Mono.Data.Sqlit
     apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel libmono-sqlite4.0-cil >/dev/null || exit 1
 fi
 export MONO_IOMAP=all
-dotnet build tests/DataSvrDLL.Tests/DataSvrDLL.Tests.csproj -nologo -v q || exit 1
+for p in tests/DataSvrDLL.Tests stubs/AOLService examples/DataServerHost; do
+    dotnet build "$p" -nologo -v q || exit 1
+done
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=$(mktemp)
 mono "$runner" tests/DataSvrDLL.Tests/bin/Debug/net48/DataSvrDLL.Tests.dll -noshadow -noappdomain "$@" 2>&1 | tee "$out"

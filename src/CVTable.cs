@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
@@ -202,7 +201,7 @@ namespace WelveNex
                         }
                         xTagCVTB.ValQual = (short)DataQuality.Good;
                     }
-                    catch (FormatException ex)
+                    catch (Exception ex)
                     {
                         lstProblem.Add(arrS0[i] + AOLConstants.StringSemicolon + arrS1[i] + ": " + ex.Message);
                     }

@@ -13,10 +13,11 @@ namespace WelveNex
             string sRet = "";
             System.Data.DataTable dtSections = null;
             SectionSS xSection;
+            Dictionary<int, SectionSS> dicSections = new Dictionary<int, SectionSS>();
             try
             {
-                // A reload replaces the sections; their per-cycle counts start again at zero.
-                m_dicSectionIDSection.Clear();
+                // A reload replaces the sections whole (client calls may be reading them); their
+                // per-cycle counts start again at zero.
                 sRet = SQLDBUtils.GetCliRS(cn, "SELECT * FROM Sections ORDER BY SectionID", out dtSections);
                 if (sRet != "")
                     goto LError;
@@ -26,8 +27,9 @@ namespace WelveNex
                     xSection.SectionID = (int)drSection["SectionID"];
                     xSection.SectionName = drSection["SectionName"].ToString();
                     xSection.Excluded = (bool)drSection["Excluded"];
-                    m_dicSectionIDSection.Add(xSection.SectionID, xSection);
+                    dicSections.Add(xSection.SectionID, xSection);
                 }
+                m_dicSectionIDSection = dicSections;
             }
             catch (Exception ex)
             {
@@ -52,26 +54,16 @@ namespace WelveNex
             {
                 // One element per SSD or average tag; Type says which of the two it is, or both.
                 System.Xml.Linq.XElement xRoot = new System.Xml.Linq.XElement("RtoWatchConfig",
-                    new System.Xml.Linq.XAttribute("Project", ProjectName ?? ""),
+                    new System.Xml.Linq.XAttribute("Project", ProjectName),
                     new System.Xml.Linq.XAttribute("ModelID", m_RTOModelID_ForRTOWatch));
-                List<string> lstSSD = m_lstSSDTagTID ?? new List<string>();
-                List<string> lstAvg = m_lstAvgTagTID ?? new List<string>();
-                List<string> lstTID = new List<string>(lstSSD);
-                foreach (string sTID in lstAvg)
-                {
-                    if (!lstTID.Contains(sTID))
-                    {
-                        lstTID.Add(sTID);
-                    }
-                }
-                foreach (string sTID in lstTID)
+                foreach (string sTID in System.Linq.Enumerable.Union(m_lstSSDTagTID, m_lstAvgTagTID))
                 {
                     TagCVTB xTag = m_dicTIDTagCVTB[sTID];
-                    bool bSSD = lstSSD.Contains(sTID);
-                    bool bAvg = lstAvg.Contains(sTID);
+                    bool bSSD = m_lstSSDTagTID.Contains(sTID);
+                    bool bAvg = m_lstAvgTagTID.Contains(sTID);
                     xRoot.Add(new System.Xml.Linq.XElement("Tag",
                         new System.Xml.Linq.XAttribute("TID", sTID),
-                        new System.Xml.Linq.XAttribute("Name", xTag.Name ?? ""),
+                        new System.Xml.Linq.XAttribute("Name", xTag.Name),
                         new System.Xml.Linq.XAttribute("Type", bSSD && bAvg ? "SSD,Average" : (bSSD ? "SSD" : "Average")),
                         new System.Xml.Linq.XAttribute("SSTol", xTag.SSTolDouble),
                         new System.Xml.Linq.XAttribute("SSTrendTol", xTag.SSTrendTol),
@@ -104,14 +96,14 @@ namespace WelveNex
                 foreach (System.Xml.Linq.XElement xCfgTag in System.Xml.Linq.XElement.Parse(m_IniForRtoWatch).Elements("Tag"))
                 {
                     TagCVTB xTag;
-                    if (m_dicTIDTagCVTB != null && m_dicTIDTagCVTB.TryGetValue((string)xCfgTag.Attribute("TID"), out xTag))
+                    if (m_dicTIDTagCVTB.TryGetValue((string)xCfgTag.Attribute("TID"), out xTag))
                     {
                         xRoot.Add(new System.Xml.Linq.XElement("Tag",
                             new System.Xml.Linq.XAttribute("TID", xTag.TID),
-                            new System.Xml.Linq.XAttribute("Name", xTag.Name ?? ""),
+                            new System.Xml.Linq.XAttribute("Name", xTag.Name),
                             new System.Xml.Linq.XAttribute("Value", xTag.Value),
                             new System.Xml.Linq.XAttribute("Quality", xTag.ValQual),
-                            new System.Xml.Linq.XAttribute("SSDQual", xTag.SSDQual ?? ""),
+                            new System.Xml.Linq.XAttribute("SSDQual", xTag.SSDQual),
                             new System.Xml.Linq.XAttribute("Average", xTag.Average),
                             new System.Xml.Linq.XAttribute("AvgQual", xTag.AvgQual)));
                     }

@@ -1,10 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
 using System.Globalization;
-using System.Text;
 
 namespace AOLUtils
 {
@@ -46,8 +41,6 @@ namespace AOLUtils
         // Names of a variable's tag links (the AOLVar members and Vars columns holding a TID),
         // as the Linktype of its tags in ProcessValues.
         public static List<string> m_lstVarLinkFldName = new List<string>();
-        // Text of each value of the SigApoStatus signal.
-        public static Dictionary<int, string> m_dicApoStatusText = new Dictionary<int, string>();
 
         public static void InitTTVTMTLinkFldName()
         {
@@ -58,12 +51,7 @@ namespace AOLUtils
 
         public static void SetApoStTxt()
         {
-            m_dicApoStatusText.Clear();
-            m_dicApoStatusText[0] = "Idle";
-            m_dicApoStatusText[1] = "Running";
-            m_dicApoStatusText[2] = "Steady state";
-            m_dicApoStatusText[3] = "Not steady";
-            m_dicApoStatusText[4] = "Error";
+            // The data server shows no status texts: there is nothing to set up.
         }
     }
 }

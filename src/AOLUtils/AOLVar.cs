@@ -1,11 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
-using System.Globalization;
-using System.Text;
-
 namespace AOLUtils
 {
     // A model variable; each int member is the TID of one of its tag links (0 = none).

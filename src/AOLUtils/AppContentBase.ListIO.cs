@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using BelneLia.AO.DUtils;
 
 namespace AOLUtils

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Data;
 using System.Globalization;
 using System.Text.RegularExpressions;
@@ -90,12 +89,9 @@ namespace AOLUtils
         }
         public static int GetWinLen(int iMinutes)
         {
-            int iWinLen = (int)Math.Floor(iMinutes / (double)m_SSColFreq + 1e-6);
-            if (m_NumDataPoints > 0 && iWinLen > m_NumDataPoints)
-            {
-                iWinLen = m_NumDataPoints;
-            }
-            return Math.Max(iWinLen, 1);
+            // The relative margin absorbs the float error of a fractional frequency (10 / 0.1f is 99.99999...).
+            int iWinLen = (int)Math.Floor(iMinutes / (double)m_SSColFreq * (1 + 1e-6));
+            return Math.Max(Math.Min(iWinLen, m_NumDataPoints), 1);
         }
     }
 }

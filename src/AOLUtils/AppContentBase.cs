@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
-using System.Globalization;
 using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace AOLUtils
 {

@@ -20,7 +20,7 @@ namespace AOLUtils
                 string sTagNameU = sTagName.ToUpper();
                 if (!dicTagNameUTagPDIO.ContainsKey(sTagNameU))
                 {
-                    dicTagNameUTagPDIO.Add(sTagNameU, new NamedTagPDIO { TagName = sTagName, DataType = eType });
+                    dicTagNameUTagPDIO.Add(sTagNameU, new TagPDIO { TagName = sTagName, DataType = eType });
                 }
             }
             catch (Exception ex)

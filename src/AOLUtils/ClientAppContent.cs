@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using AOLLocalization.Properties;
@@ -97,24 +98,7 @@ namespace AOLUtils
 
         private static bool FilesEqual(string sFile1, string sFile2)
         {
-            if (!File.Exists(sFile1) || !File.Exists(sFile2))
-            {
-                return false;
-            }
-            byte[] arr1 = File.ReadAllBytes(sFile1);
-            byte[] arr2 = File.ReadAllBytes(sFile2);
-            if (arr1.Length != arr2.Length)
-            {
-                return false;
-            }
-            for (int i = 0; i < arr1.Length; i++)
-            {
-                if (arr1[i] != arr2[i])
-                {
-                    return false;
-                }
-            }
-            return true;
+            return File.Exists(sFile1) && File.Exists(sFile2) && File.ReadAllBytes(sFile1).SequenceEqual(File.ReadAllBytes(sFile2));
         }
 
         /// <summary>
@@ -135,10 +119,6 @@ namespace AOLUtils
             nErrors = new int[CCCount];
             try
             {
-                if (listRes == null)
-                {
-                    listRes = new List<string>();
-                }
                 sRet = SQLDBUtils.GetCliRS(cn, "SELECT TID, TagName, SSOutTID, AvgOutTID FROM Tags", out dtTags);
                 if (sRet != "") goto errLabel;
                 sRet = SQLDBUtils.GetCliRS(cn, "SELECT SigName, TID FROM SigTIDs", out dtSigTIDs);

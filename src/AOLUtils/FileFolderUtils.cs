@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
-using System.Globalization;
 using System.Text;
 
 namespace AOLUtils
@@ -53,12 +49,7 @@ namespace AOLUtils
             string sMsg = "";
             try
             {
-                // Pooled connections would keep the file in use.
-                SqlConnection.ClearAllPools();
-                if (System.IO.File.Exists(sPath))
-                {
-                    System.IO.File.Delete(sPath);
-                }
+                System.IO.File.Delete(sPath);
             }
             catch (Exception ex)
             {

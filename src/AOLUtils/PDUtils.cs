@@ -15,11 +15,6 @@ namespace AOLUtils
             pdHelper = null;
             try
             {
-                if (string.IsNullOrEmpty(sDataSource))
-                {
-                    sReturn = "No data source name.";
-                    goto NormalReturn;
-                }
                 lock (m_dicDSNameUPDHelper)
                 {
                     if (!m_dicDSNameUPDHelper.TryGetValue(sDataSource.ToUpper(), out pdHelper))
@@ -33,7 +28,6 @@ namespace AOLUtils
             {
                 sReturn = ex.Message + "\r\n" + ex.StackTrace;
             }
-        NormalReturn:
             if (sReturn != "")
             {
                 sReturn += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
@@ -56,7 +50,7 @@ namespace AOLUtils
                     sReturn = pdHelper.DSConnectionError;
                 if (sReturn != "")
                     goto NormalReturn;
-                sReturn = pdHelper.WriteCurrentValues(sDataSource, new List<TagPDIO> { new NamedTagPDIO { TagName = sTagName, DataType = eType, Value = fValue, CharVal = sCharVal } });
+                sReturn = pdHelper.WriteCurrentValues(sDataSource, new List<TagPDIO> { new TagPDIO { TagName = sTagName, DataType = eType, Value = fValue, CharVal = sCharVal } });
             }
             catch (Exception ex)
             {

@@ -27,11 +27,4 @@ namespace AOLUtils
             return "";
         }
     }
-
-    // The TagPDIO that ArrayUtils and PDUtils make: a list write needs each tag's name and type.
-    public class NamedTagPDIO : TagPDIO
-    {
-        public string TagName;
-        public TagDataType DataType;
-    }
 }

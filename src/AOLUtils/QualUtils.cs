@@ -1,10 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Data;
-using System.Data.SqlClient;
-using System.Globalization;
-using System.Text;
 
 namespace AOLUtils
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
@@ -34,29 +33,11 @@ namespace AOLUtils
             return AddRoutine(sMsg, MethodBase.GetCurrentMethod());
         }
 
-        // The data and log files are attached as they are; a missing log file is rebuilt empty.
+        // Attaching is opening here: a connection checks the data file and makes a missing log file.
         public static string CreateSqlDBFromProjectNameExistingFiles(string sProjectName, string sDataFile, string sLogFile)
         {
-            string sMsg = "";
-            SqlConnection cn = null;
-            try
-            {
-                if (!File.Exists(sDataFile))
-                {
-                    sMsg = "Database file \"" + sDataFile + "\" of project " + sProjectName + " does not exist.";
-                    goto MyEnd;
-                }
-                if (!string.IsNullOrEmpty(sLogFile) && !File.Exists(sLogFile))
-                {
-                    File.WriteAllBytes(sLogFile, new byte[0]);
-                }
-                sMsg = ConnectToDBByProjectNameDataFilePathName(sProjectName, sDataFile, out cn);
-            }
-            catch (Exception ex)
-            {
-                sMsg = ex.Message + "\r\n" + ex.StackTrace;
-            }
-        MyEnd:
+            SqlConnection cn;
+            string sMsg = ConnectToDBByProjectNameDataFilePathName(sProjectName, sDataFile, out cn);
             CloseDBConnection(ref cn);
             return AddRoutine(sMsg, MethodBase.GetCurrentMethod());
         }
@@ -86,7 +67,6 @@ namespace AOLUtils
                 if (cn != null)
                 {
                     cn.Close();
-                    cn.Dispose();
                 }
             }
             catch (Exception ex)
@@ -121,10 +101,9 @@ namespace AOLUtils
             return AddRoutine(sMsg, MethodBase.GetCurrentMethod());
         }
 
-        // The caller has closed its connections; releasing pooled ones frees the files.
+        // Nothing stays attached: a connection holds its file only while it is open.
         public static void DetachDBAfterConnectionClosureByProjectNameDataFilePathName(string sProjectName, string sDataFile)
         {
-            SqlConnection.ClearAllPools();
         }
 
         // Creates RunInfo.mdf (and its log file) with the run-info tables when missing, and opens the
@@ -140,10 +119,6 @@ namespace AOLUtils
                 {
                     if (!File.Exists(sDataFile))
                     {
-                        if (SchemaUtils.m_dicRunInfoTableSchema == null)
-                        {
-                            AOLSystemHelper.InitializeSchema();
-                        }
                         // An empty data file is an empty database.
                         File.WriteAllBytes(sDataFile, new byte[0]);
                         sMsg = ConnectToDBByProjectNameDataFilePathName(sProjectName, sDataFile, out cn);

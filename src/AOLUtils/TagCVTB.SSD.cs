@@ -16,8 +16,8 @@ namespace AOLUtils
         // initial quality was never filled.
         private float[] m_arrTrendVal;
         private short[] m_arrTrendQual;
-        // The ring holds only a backfill made before the first cycle (m_CurrentTrendID = -1),
-        // which the first cycle continues at slot 0: the flush that ends a load keeps it.
+        // True while the last slot stored is a history backfill made before the first cycle
+        // (m_CurrentTrendID = -1): the flush that ends a load keeps it, the first cycle continues it.
         private bool m_bStartBackfill;
 
         private void EnsureTrendRing()
@@ -50,6 +50,7 @@ namespace AOLUtils
             {
                 m_TrendValueCount++;
             }
+            m_bStartBackfill = AppContentBase.m_CurrentTrendID < 0;
         }
         // True when fValue at slot iTrendID would make m_SSFlatLineCount equal values in a row
         // with the filled slots before it.
@@ -87,11 +88,6 @@ namespace AOLUtils
             if (AppContentBase.m_arrSSPV == null || AppContentBase.m_arrSSPV.Length < iWinLen)
             {
                 AppContentBase.m_arrSSPV = new double[iWinLen];
-            }
-            if (m_arrTrendVal == null || m_arrTrendVal.Length != AppContentBase.m_NumDataPoints || AppContentBase.m_CurrentTrendID < 0)
-            {
-                iNBad = iWinLen;
-                return 0;
             }
             iSlot = AppContentBase.m_CurrentTrendID - iWinLen + 1;
             if (iSlot < 0)
@@ -132,42 +128,14 @@ namespace AOLUtils
         }
         public float GetTrendVal(int iTrendID)
         {
-            if (m_arrTrendVal == null)
-            {
-                return 0;
-            }
             return m_arrTrendVal[iTrendID];
         }
         public string CheckForFrozenValues(int iTrendID)
         {
-            string sErr = "";
-            int iPrev;
-            try
-            {
-                EnsureTrendRing();
-                iPrev = (iTrendID == 0 ? m_arrTrendVal.Length : iTrendID) - 1;
-                if (m_arrTrendQual[iPrev] == QualInitial)
-                {
-                    StoreTrendSlot(iTrendID, 0, QualBad);
-                }
-                else
-                {
-                    StoreTrendSlot(iTrendID, m_arrTrendVal[iPrev], IsFlatLine(iTrendID, m_arrTrendVal[iPrev]) ? QualFrozen : QualBad);
-                }
-                if (AppContentBase.m_CurrentTrendID < 0)
-                {
-                    m_bStartBackfill = true;
-                }
-            }
-            catch (Exception ex)
-            {
-                sErr = ex.Message + "\r\n" + ex.StackTrace;
-            }
-            if (sErr != "")
-            {
-                sErr += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().Name;
-            }
-            return sErr;
+            EnsureTrendRing();
+            int iPrev = (iTrendID == 0 ? m_arrTrendVal.Length : iTrendID) - 1;
+            float fPrev = m_arrTrendVal[iPrev];
+            return SetHistoricalTrendValueAndQuality(iTrendID, fPrev, m_arrTrendQual[iPrev] != QualInitial && IsFlatLine(iTrendID, fPrev) ? QualFrozen : QualBad);
         }
         public string SetHistoricalTrendValueAndQuality(int iTrendID, float fValue, short iQual)
         {
@@ -176,10 +144,6 @@ namespace AOLUtils
             {
                 EnsureTrendRing();
                 StoreTrendSlot(iTrendID, fValue, iQual);
-                if (AppContentBase.m_CurrentTrendID < 0)
-                {
-                    m_bStartBackfill = true;
-                }
             }
             catch (Exception ex)
             {
@@ -222,7 +186,6 @@ namespace AOLUtils
                 iQual = QualFrozen;
             }
             StoreTrendSlot(iTrendID, Value, iQual);
-            m_bStartBackfill = false;
         }
         public void CalcSSDev()
         {

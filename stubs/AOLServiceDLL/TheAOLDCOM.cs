@@ -19,12 +19,7 @@ namespace AOLServiceDLL
         // The data server object last handed in, per project.
         public readonly Dictionary<string, object> m_dicProjectSSDObj = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
-        public TheAOLDCOM()
-        {
-            ServerUICulture = CultureInfo.CurrentUICulture;
-        }
-
-        public CultureInfo ServerUICulture { get; set; }
+        public CultureInfo ServerUICulture { get; set; } = CultureInfo.CurrentUICulture;
 
         public override object InitializeLifetimeService()
         {
@@ -56,14 +51,13 @@ namespace AOLServiceDLL
                         goto errLabel;
                     }
                 }
-                // The copy is a database made now: it carries the time of the copy, not the
-                // source's, since the reload compares the DBChange time with it.
+                // The copy carries the time it is made, not the source's: the reload compares the
+                // DBChange time with the runtime copy made from it.
                 string sTempDataFile = Path.Combine(sProjectDir, FileNames.TempConfigDataFileName);
                 string sTempLogFile = Path.Combine(sProjectDir, FileNames.TempConfigLogFileName);
                 File.Copy(sDataFile, sTempDataFile, true);
                 File.Copy(sLogFile, sTempLogFile, true);
                 File.SetLastWriteTime(sTempDataFile, DateTime.Now);
-                File.SetLastWriteTime(sTempLogFile, DateTime.Now);
             }
             catch (Exception ex)
             {

@@ -41,7 +41,7 @@ namespace BelneLia.AO.DUtils
         private static bool m_bIgnoreWriteFailures;
 
         // iAct: 1 initialise, 2 start list, 3 add item iTID, 4 resolve, 5 read, 6 write the flagged
-        // items (on list 6 an iTID names the only item to write), 7 stop list.
+        // items (on list 6, item iTID only), 7 stop list.
         public static void apo_lstio(int iAct, int iListID, int iTID, GetAValueDelegate fnGetAValue, ref int iStatus)
         {
             lock (monitorSyncObject)
@@ -68,7 +68,7 @@ namespace BelneLia.AO.DUtils
                 else if (iAct == 5)
                     iStatus = Read(lstItems, fnGetAValue);
                 else if (iAct == 6)
-                    iStatus = Write(lstItems.Where(t => m_hsWriteFlagTID.Contains(t.TID) && (iListID != 6 || iTID == 0 || t.TID == iTID)), fnGetAValue);
+                    iStatus = Write(lstItems.Where(t => m_hsWriteFlagTID.Contains(t.TID) && (iListID != 6 || t.TID == iTID)), fnGetAValue);
                 else
                     iStatus = StatusUnknownAction;
             }
@@ -155,7 +155,7 @@ namespace BelneLia.AO.DUtils
         private static int Write(IEnumerable<Item> items, GetAValueDelegate fnGetAValue)
         {
             int iStatus = 0;
-            foreach (Item item in items.ToList())
+            foreach (Item item in items)
             {
                 int iItemStatus = StatusTagNotInDevice;
                 if (item.Resolved)

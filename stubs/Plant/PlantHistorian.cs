@@ -70,7 +70,7 @@ namespace AOLUtils
                     if (sample == null)
                         continue;
                     tag.CharVal = sample.Value;
-                    if (PlantFile.ParseValue(sample.Value, out tag.Value) || ((NamedTagPDIO)tag).DataType == TagDataType.String)
+                    if (PlantFile.ParseValue(sample.Value, out tag.Value) || tag.DataType == TagDataType.String)
                         tag.ValQual = sample.Qual;
                 }
             }
@@ -88,7 +88,7 @@ namespace AOLUtils
             string sReturn = "";
             try
             {
-                List<PlantSample> lstSamples = lstTagPDIO.Cast<NamedTagPDIO>().Select(t => new PlantSample
+                List<PlantSample> lstSamples = lstTagPDIO.Select(t => new PlantSample
                 {
                     Tag = t.TagName,
                     Value = t.DataType == TagDataType.String ? t.CharVal : PlantFile.FormatValue(t.Value),

@@ -17,13 +17,7 @@ namespace System.Data.SqlClient
                 throw new InvalidOperationException("The connection is not open.");
             }
             m_cmd = cn.m_cnSqlite.CreateCommand();
-            CommandText = sCommandText;
-        }
-
-        public string CommandText
-        {
-            get { return m_cmd.CommandText; }
-            set { m_cmd.CommandText = Regex.Replace(value ?? "", @"(\[[^\]]*\]\.)?\[dbo\]\.", "", RegexOptions.IgnoreCase); }
+            m_cmd.CommandText = Regex.Replace(sCommandText, @"(\[[^\]]*\]\.)?\[dbo\]\.", "", RegexOptions.IgnoreCase);
         }
 
         public SqliteParameterCollection Parameters

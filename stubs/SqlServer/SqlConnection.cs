@@ -13,28 +13,12 @@ namespace System.Data.SqlClient
     {
         internal SqliteConnection m_cnSqlite;
 
-        public SqlConnection()
-        {
-            ConnectionString = "";
-        }
-
         public SqlConnection(string sConnectionString)
         {
             ConnectionString = sConnectionString;
         }
 
-        public string ConnectionString { get; set; }
-
-        public string DataFile
-        {
-            get
-            {
-                DbConnectionStringBuilder xBuilder = new DbConnectionStringBuilder();
-                xBuilder.ConnectionString = ConnectionString;
-                object oFile;
-                return xBuilder.TryGetValue("AttachDbFilename", out oFile) ? oFile.ToString() : "";
-            }
-        }
+        public string ConnectionString { get; }
 
         public string Database
         {
@@ -46,15 +30,15 @@ namespace System.Data.SqlClient
             get { return m_cnSqlite == null ? ConnectionState.Closed : m_cnSqlite.State; }
         }
 
-        public static string LogFileOf(string sDataFile)
+        private string DataFile
         {
-            return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(sDataFile)),
-                Path.GetFileNameWithoutExtension(sDataFile) + "_log.ldf");
-        }
-
-        public static void ClearAllPools()
-        {
-            SqliteConnection.ClearAllPools();
+            get
+            {
+                DbConnectionStringBuilder xBuilder = new DbConnectionStringBuilder();
+                xBuilder.ConnectionString = ConnectionString;
+                object oFile;
+                return xBuilder.TryGetValue("AttachDbFilename", out oFile) ? oFile.ToString() : "";
+            }
         }
 
         public void Open()
@@ -64,7 +48,8 @@ namespace System.Data.SqlClient
             {
                 throw new InvalidOperationException("Cannot attach the database file \"" + sDataFile + "\": it does not exist.");
             }
-            string sLogFile = LogFileOf(sDataFile);
+            string sLogFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(sDataFile)),
+                Path.GetFileNameWithoutExtension(sDataFile) + "_log.ldf");
             if (!File.Exists(sLogFile))
             {
                 File.WriteAllBytes(sLogFile, new byte[0]);
@@ -77,7 +62,6 @@ namespace System.Data.SqlClient
         {
             if (m_cnSqlite != null)
             {
-                m_cnSqlite.Close();
                 m_cnSqlite.Dispose();
                 m_cnSqlite = null;
             }

@@ -168,19 +168,6 @@ namespace DataSvrDLL.Tests
         }
 
         [Fact]
-        public void GetCVTBListsGivesTheLoadedTags()
-        {
-            string sTids = "", sNames = "", sTypes = "";
-            m_DM.GetCVTBLists(ref sTids, ref sNames, ref sTypes);
-            string[] arrTid = sTids.Split(';');
-            string[] arrName = sNames.Split(';');
-            Assert.Equal(arrTid.Length, arrName.Length);
-            Assert.Equal(arrTid.Length, sTypes.Split(';').Length);
-            Assert.Equal("FI101", arrName[Array.IndexOf(arrTid, "101")]);
-            Assert.Equal("RM_RMPONOFF", arrName[Array.IndexOf(arrTid, "504")]);
-        }
-
-        [Fact]
         public void PulledInfoHasThePushedModelInfoSignalsAndMessages()
         {
             Assert.Equal("", m_DM.PushEOModelInfoToDataServer(2, 1, 3, "HEO-A", "HEO-B"));

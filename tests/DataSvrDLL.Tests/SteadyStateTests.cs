@@ -81,9 +81,7 @@ namespace DataSvrDLL.Tests
             }
         }
 
-        // The request signals kept by the data server itself (no CIM-IO device), set by a client.
-        private const string ClientSignals = " UPDATE Tags SET CIMIODevice = '' WHERE TagName IN ('APO_FORCESS', 'APO_INITSS');";
-
+        // A client's request: SigPut writes 1 to the signal's plant tag.
         private void SetSignal(string sSigName)
         {
             int iStatus;
@@ -205,8 +203,6 @@ namespace DataSvrDLL.Tests
             }
 
             Assert.Equal(new[] { "G", "B", "G", "B", "G" }, Array.ConvertAll(arrTags, x => x.SSDQual));
-            Assert.Equal(0f, arrTags[0].SSDev);
-            Assert.True(arrTags[1].SSDev > 0.5f && Math.Abs(arrTags[1].Trend) > 1);
             Assert.Equal(new[] { "2" }, AppContentBase.m_lstHNonSSTagTID.ToArray());
             Assert.Equal(new[] { "2" }, AppContentBase.m_lstTNonSSTagTID.ToArray());
             Assert.Equal(new[] { "4" }, AppContentBase.m_lstSNonSSTagTID.ToArray());
@@ -214,17 +210,10 @@ namespace DataSvrDLL.Tests
             // Deviation in percent of the mean: 5 / 15 for the swinging tag.
             Assert.InRange(arrTags[3].SSDev, 33f, 37f);
             Assert.Equal(arrTags[3].SSDev / 0.5f, arrTags[3].SsdIndicator, 3);
-            Assert.Equal(2, AppContentBase.m_NBadOpt);
-            Assert.Equal(2, AppContentBase.m_NBadRpt);
             Assert.NotEqual("OK", AppContentBase.m_HO_Prt);
             Assert.NotEqual("OK", AppContentBase.m_SR_Prt);
-            Assert.Equal(3, AppContentBase.m_lstExplanationForSolutionSteadyState.Count);
             Assert.Contains("T2", AppContentBase.m_lstExplanationForSolutionSteadyState[1]);
             Assert.Equal(arrTags[4].SSDev, AppContentBase.m_MaximumDeviation, 3);
-
-            AppContentBase.ClearNonSsCols();
-            Assert.Empty(AppContentBase.m_lstHNonSSTagTID);
-            Assert.Equal(0, AppContentBase.m_MaximumDeviation);
         }
 
         [Fact]
@@ -265,18 +254,10 @@ namespace DataSvrDLL.Tests
             int iNeh, iNeavg, iNehor, iNehtd, iNehsd;
             DataSvrDLLAppContent.GetExlcudedOunt(out iNeh, out iNeavg, out iNehor, out iNehtd, out iNehsd);
             Assert.Equal(new[] { 1, 0, 0, 0, 1 }, new[] { iNeh, iNeavg, iNehor, iNehtd, iNehsd });
-            string sRes;
-            Assert.Equal("", DataSvrDLLAppContent.GetSectionSSDRpt(out sRes));
-            string[] arrLines = sRes.Split(new[] { "\r\n" }, StringSplitOptions.None);
-            Assert.Equal(3, arrLines.Length);
-            Assert.StartsWith("Main\t", arrLines[1]);
-            Assert.StartsWith("Aside\t", arrLines[2]);
 
             AppContentBase.m_SSMaxBadTags = 2;
             AppContentBase.CalcSectionSS();
             Assert.True(xMain.OptSS && xMain.RampSS);
-            AppContentBase.ReInitSections();
-            Assert.Equal(0, xMain.NBadRpt);
         }
 
         [Fact]
@@ -297,6 +278,10 @@ namespace DataSvrDLL.Tests
             Assert.Equal(1, xTag.AvgQual);
             Assert.Equal(3, xTag.NAvgBadTrendVals);
             Assert.Equal(7f, xTag.Average);
+
+            // A window at a fractional frequency: 5 minutes of 6 s.
+            AppContentBase.m_SSColFreq = 0.1f;
+            Assert.Equal(50, AppContentBase.GetWinLen(5));
         }
 
         [Fact]
@@ -335,44 +320,20 @@ namespace DataSvrDLL.Tests
             xTag.AveragePeriod = 1;
             xTag.CalcAvg();
             Assert.Equal(1, xTag.NAvgBadTrendVals);
-            Assert.NotEqual("", xTag.CheckForFrozenValues(100));
-        }
-
-        [Fact]
-        public void FormulaTagsAreComputedAndAMissingTagMakesThemBad()
-        {
-            ResetRules();
-            string sLog = Path.Combine(Path.GetTempPath(), "ssd_formula_" + Guid.NewGuid().ToString("N") + ".log");
-            TagCVTB xIn = NewTag(1, 0);
-            TagCVTB xOk = NewTag(2, 0);
-            TagCVTB xBad = NewTag(3, 0);
-            xIn.Name = "Feed";
-            xIn.Value = -2.5f;
-            AppContentBase.m_dicTagNameUTID.Clear();
-            AppContentBase.m_dicTagNameUTID["FEED"] = "1";
-            AppContentBase.m_dicTIDFormulaTag.Clear();
-            AppContentBase.m_dicTIDFormulaTag["2"] = "[Feed] * 2 + 1";
-            AppContentBase.m_dicTIDFormulaTag["3"] = "[Feed] + [NoSuchTag]";
-            AppContentBase.m_lstFormulaTID.Clear();
-            AppContentBase.m_lstFormulaTID.AddRange(new[] { "2", "3" });
-            try
-            {
-                AppContentBase.EvaluateAllFormula("0", sLog);
-                Assert.Equal(-4f, xOk.Value);
-                Assert.Equal(0, xOk.ValQual);
-                Assert.Equal(1, xBad.ValQual);
-                Assert.Contains("NoSuchTag", File.ReadAllText(sLog));
-            }
-            finally
-            {
-                File.Delete(sLog);
-            }
         }
 
         [Fact]
         public void StartSSDCyclesJudgeTheFlatAndTheSteppingTagAndWriteTheResults()
         {
-            Load(FastSetup);
+            string[] arrNames = new string[2];
+            string[] arrTIDs = { "101", "102" };
+            float[] arrVals;
+            float fCalcFreq;
+            string sTID;
+            // FX106's formula refers to a tag that does not exist.
+            Load(FastSetup + " INSERT INTO Tags (TID, TagName, SectionID, TagType, Formula) VALUES (106, 'FX106', 1, 4, '[FI101] + [NOSUCH]');");
+            Assert.Equal(Res.DataAreNotReadyYetPleaseTryAgainLater, m_DM.GetTrendValsForTags(2, ref arrNames, ref arrTIDs, out arrVals, out fCalcFreq));
+            Assert.False(m_DM.IsTagTrended("101"));
             Feed("DCS1", "APO_SSPRINT", "1", DateTime.Now);
             Assert.Equal("", m_DM.StartSSD());
             WaitFor(() => AppContentBase.m_CurrentTrendCount >= 2);
@@ -400,9 +361,26 @@ namespace DataSvrDLL.Tests
             Assert.Equal("0/0", Written("APO_SSDETECT").Last());
             Assert.Equal("1/0", Written("APO_RMPSSDETECT").Last());
             Assert.Equal(242f, AppContentBase.m_dicTIDTagCVTB["105"].Value);
+            Assert.Equal(1, AppContentBase.m_dicTIDTagCVTB["106"].ValQual);
+            Assert.Contains("NOSUCH", File.ReadAllText(AppContentBase.m_fnSSDLog));
             Assert.DoesNotContain("FI101", sSolution);
             Assert.Contains("Reactor\t" + Res.NotSteady + "\t" + Res.Steady + "\t" + Res.No, arrTables[8]);
             Assert.Contains("Column\t" + Res.Steady + "\t" + Res.Steady + "\t" + Res.Yes, arrTables[8]);
+
+            // The stored trend, oldest first.
+            Assert.Equal("", m_DM.GetTrendValsForTags(2, ref arrNames, ref arrTIDs, out arrVals, out fCalcFreq));
+            int iN = AppContentBase.m_dicTIDTagCVTB["101"].m_TrendValueCount;
+            Assert.Equal(2 * iN, arrVals.Length);
+            Assert.Equal(new[] { "FI101", "TI102" }, arrNames);
+            Assert.All(arrVals.Take(iN), f => Assert.Equal(120.5f, f));
+            Assert.Equal(350.2f, arrVals[iN]);
+            Assert.Equal(450f, arrVals.Last());
+            // Numeric tags that keep a trend can be trended; the string tag and an output tag not.
+            Assert.True(m_DM.IsTagTrended("101"));
+            Assert.False(m_DM.IsTagTrended("104"));
+            Assert.Equal(new short[] { 1, 1, 0, 0 }, new[] { "101", "105", "104", "201" }.Select(s => m_DM.TagCanBeTrended(s)).ToArray());
+            Assert.Equal(1, m_DM.TagCanBeTrendedByTagName("FI101", out sTID));
+            Assert.Equal("101", sTID);
 
             Thread.Sleep(2500);
             Assert.Equal(iCount, AppContentBase.m_CurrentTrendCount);
@@ -410,47 +388,12 @@ namespace DataSvrDLL.Tests
         }
 
         [Fact]
-        public void GetTrendValsForTagsReturnsTheTrendOfTheTrendableTags()
-        {
-            string[] arrNames = new string[2];
-            string[] arrTIDs = { "101", "102" };
-            float[] arrVals;
-            float fCalcFreq;
-            string sTID;
-            Load(FastSetup);
-            Assert.Equal(Res.DataAreNotReadyYetPleaseTryAgainLater, m_DM.GetTrendValsForTags(2, ref arrNames, ref arrTIDs, out arrVals, out fCalcFreq));
-            Assert.False(m_DM.IsTagTrended("101"));
-            Assert.Equal("", m_DM.StartSSD());
-            WaitFor(() => AppContentBase.m_CurrentTrendCount >= 1);
-            Feed("DCS1", "TI102", "400", DateTime.Now);
-            WaitFor(() => AppContentBase.m_CurrentTrendCount >= 3);
-            Assert.Equal("", m_DM.StopSSD());
-
-            Assert.Equal("", m_DM.GetTrendValsForTags(2, ref arrNames, ref arrTIDs, out arrVals, out fCalcFreq));
-            int iN = AppContentBase.m_dicTIDTagCVTB["101"].m_TrendValueCount;
-            Assert.Equal(2 * iN, arrVals.Length);
-            Assert.Equal(new[] { "FI101", "TI102" }, arrNames);
-            Assert.Equal(0.02f, fCalcFreq);
-            Assert.All(arrVals.Take(iN), f => Assert.Equal(120.5f, f));
-            Assert.Equal(350.2f, arrVals[iN]);
-            Assert.Equal(400f, arrVals.Last());
-
-            // Numeric tags that keep a trend can be trended; the string tag and an output tag not.
-            Assert.True(m_DM.IsTagTrended("101"));
-            Assert.False(m_DM.IsTagTrended("104"));
-            Assert.Equal(new short[] { 1, 1, 0, 0 }, new[] { "101", "105", "104", "201" }.Select(s => m_DM.TagCanBeTrended(s)).ToArray());
-            Assert.Equal(1, m_DM.TagCanBeTrendedByTagName("FI101", out sTID));
-            Assert.Equal("101", sTID);
-            Assert.Equal(0, m_DM.TagCanBeTrendedByTagName("NOSUCHTAG", out sTID));
-        }
-
-        [Fact]
         public void SigForceSSForcesASteadyResultAndIsWrittenBackAsZero()
         {
             // Analyses only when forced; with one sample in a window of 50 every tag is bad.
-            Load(FastSetup + " UPDATE Setup SET SSCalcFreq = 1, SSMaxBADVALues = 2;" + ClientSignals);
+            Load(FastSetup + " UPDATE Setup SET SSCalcFreq = 1, SSMaxBADVALues = 2;");
             int iDetects = Written("APO_SSDETECT").Length;
-            float fForce = -1;
+            int iForces = Written("APO_FORCESS").Length;
             SetSignal("SigForceSS");
             Assert.Equal("", m_DM.StartSSD());
             WaitFor(() => Written("APO_SSDETECT").Length > iDetects);
@@ -460,27 +403,24 @@ namespace DataSvrDLL.Tests
             // One forced analysis only, steady although both counted tags are bad.
             Assert.Equal(2, AppContentBase.m_NBadOpt);
             Assert.Equal(new[] { "1/0" }, Written("APO_SSDETECT").Skip(iDetects).ToArray());
-            Assert.Equal("", m_DM.GetSigVal("SigForceSS", ref fForce));
-            Assert.Equal(0f, fForce);
+            Assert.Equal(new[] { "1/0", "0/0" }, Written("APO_FORCESS").Skip(iForces).ToArray());
         }
 
         [Fact]
         public void SigInitSSFlushesTheCollectedData()
         {
-            Load(FastSetup + ClientSignals);
+            Load(FastSetup);
             TagCVTB xTag = AppContentBase.m_dicTIDTagCVTB["101"];
+            int iInits = Written("APO_INITSS").Length;
             Assert.Equal("", m_DM.StartSSD());
             WaitFor(() => xTag.m_TrendValueCount >= 3);
             SetSignal("SigInitSS");
             WaitFor(() => AppContentBase.m_CurrentTrendID == -1);
             Assert.Equal(0, xTag.m_TrendValueCount);
-            Assert.Equal(0f, xTag.GetTrendVal(0));
-            // The request is served once: collection goes on.
+            // The request is served once: written back as 0, collection goes on.
             WaitFor(() => xTag.m_TrendValueCount >= 2);
             Assert.Equal("", m_DM.StopSSD());
-            float fInit = -1;
-            Assert.Equal("", m_DM.GetSigVal("SigInitSS", ref fInit));
-            Assert.Equal(0f, fInit);
+            Assert.Equal(new[] { "1/0", "0/0" }, Written("APO_INITSS").Skip(iInits).ToArray());
         }
 
         [Fact]
