@@ -121,8 +121,7 @@ namespace AOLUtils
 
         public void Initialize()
         {
-            m_CurrentTrendID = -1;
-            m_CurrentTrendCount = 0;
+            ReinitializeTrendIDAndCound();
             m_SteadyState = 0;
             m_RampSS = 0;
         }
