@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Configuration;
 using System.Net;
+using System.IO;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -45,7 +46,7 @@ namespace DataServerHost
             string sPw = ConfigurationManager.AppSettings["ProjectPassword"];
 
             DMaster xDMaster = new DMaster();
-            xDMaster.ProjectPath = args[0];
+            xDMaster.ProjectPath = Path.GetFullPath(args[0]);
             xDMaster.ProjectName = args[1];
             xDMaster.ProjectPassword = sPw;
             xDMaster.SetHostName(sPw, sHostName);
