@@ -415,8 +415,8 @@ namespace DataSvrDLL.Tests
             Assert.Equal("", m_DM.StartSSD());
             WaitFor(() => xTag.m_TrendValueCount >= 3);
             SetSignal("SigInitSS");
-            WaitFor(() => AppContentBase.m_CurrentTrendID == -1);
-            Assert.Equal(0, xTag.m_TrendValueCount);
+            // The flush resets the trend index first, then each tag's ring.
+            WaitFor(() => AppContentBase.m_CurrentTrendID == -1 && xTag.m_TrendValueCount == 0);
             // The request is served once: written back as 0, collection goes on.
             WaitFor(() => xTag.m_TrendValueCount >= 2);
             Assert.Equal("", m_DM.StopSSD());
