@@ -447,10 +447,6 @@ namespace WelveNex
             List<string> lstVID = new List<string>();
             try
             {
-                if (AOLConstants.m_lstVarLinkFldName.Count == 0)
-                {
-                    AOLConstants.InitTTVTMTLinkFldName();
-                }
                 sMsg = SQLDBUtils.GetCliRS(cn, "SELECT * FROM Vars ORDER BY VID", out rsVars);
                 if (sMsg != "")
                 {
@@ -501,15 +497,14 @@ namespace WelveNex
             {
                 string sMsg = "";
                 string sSchema;
-                string sWork = Path.Combine(DataSvrDLLAppContent.m_AOLSysWorkDirTop, sCliPCName ?? "");
-                string sTop = Path.GetFullPath(DataSvrDLLAppContent.m_AOLSysWorkDirTop).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                string sWork;
                 string sFields = SchemaUtils.GetProcValFieldsEx();
                 List<string> lstRows = new List<string>();
                 try
                 {
-                    if (!Path.GetFullPath(sWork).StartsWith(sTop + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                    sMsg = RunInfoDBInSSD.GetClientWorkDir(DataSvrDLLAppContent.m_AOLSysWorkDirTop, sCliPCName ?? "", out sWork);
+                    if (sMsg != "")
                     {
-                        sMsg = "Invalid client folder name: " + sCliPCName;
                         goto L0;
                     }
                     sMsg = AppUtils.CheckWorkDir(sWork);
@@ -526,10 +521,6 @@ namespace WelveNex
                     if (sMsg != "")
                     {
                         goto L0;
-                    }
-                    if (AOLConstants.m_lstVarLinkFldName.Count == 0)
-                    {
-                        AOLConstants.InitTTVTMTLinkFldName();
                     }
                     lstRows.Add(sFields.Replace("[", "").Replace("]", "").Replace(", ", AOLConstants.StringTab));
                     foreach (string sVID in AppContentBase.m_lstVID)

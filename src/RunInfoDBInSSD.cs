@@ -13,7 +13,7 @@ namespace WelveNex
 {
     public class RunInfoDBInSSD
     {
-        private static string GetClientWorkDir(string sTopDir, string sClientFolderName, out string sDir)
+        internal static string GetClientWorkDir(string sTopDir, string sClientFolderName, out string sDir)
         {
             sDir = Path.Combine(sTopDir, sClientFolderName);
             char[] cSeps = { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };

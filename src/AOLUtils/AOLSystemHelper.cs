@@ -26,10 +26,12 @@ namespace AOLUtils
         }
         public static void InitializeSchema()
         {
+            // TagValsTemp stages the rows of TagVals, so the two have the same columns.
+            string sTagVals = "TID int NOT NULL, [Value] float NULL, CharVal nvarchar(255) NULL, Quality nvarchar(10) NULL";
             Dictionary<string, string> dicSchema = new Dictionary<string, string>();
             dicSchema.Add("ProcessValues", SchemaUtils.GetProcValsSchema());
-            dicSchema.Add("TagVals", "TID int NOT NULL, [Value] float NULL, CharVal nvarchar(255) NULL, Quality nvarchar(10) NULL");
-            dicSchema.Add("TagValsTemp", "TID int NOT NULL, [Value] float NULL, CharVal nvarchar(255) NULL, Quality nvarchar(10) NULL");
+            dicSchema.Add("TagVals", sTagVals);
+            dicSchema.Add("TagValsTemp", sTagVals);
             dicSchema.Add("CliSettings", "ComputerName nvarchar(255) NOT NULL PRIMARY KEY, UGUIInteractive bit NOT NULL DEFAULT 0");
             dicSchema.Add("GlobalTimeStamps", "Name nvarchar(255) NOT NULL PRIMARY KEY, OADate float NOT NULL");
             SchemaUtils.m_dicRunInfoTableSchema = dicSchema;

@@ -20,7 +20,7 @@ namespace AOLUtils
 
         public static void LogMessage(string sLogFile, string sMsg)
         {
-            AppendLine(sLogFile, AOLTime.AOLTimeStamp() + " " + sMsg);
+            LogMessageToSSDLog(sLogFile, sMsg);
         }
 
         // Logging never throws: it is called from the error paths.

@@ -6,10 +6,8 @@ namespace AOLUtils
 {
     public partial class TagCVTB
     {
-        private const short QualGood = 0;
         private const short QualBad = 1;
         private const short QualFrozen = 4;
-        private const short QualInitial = 6;
         private const short SSTypeNone = 3;
 
         // Trend ring: one slot per collection, m_NumDataPoints slots. A slot still holding the
@@ -36,7 +34,7 @@ namespace AOLUtils
                 for (int i = 0; i < m_arrTrendQual.Length; i++)
                 {
                     m_arrTrendVal[i] = 0;
-                    m_arrTrendQual[i] = QualInitial;
+                    m_arrTrendQual[i] = (short)DataQuality.InitialValue;
                 }
             }
             m_TrendValueCount = 0;
@@ -65,7 +63,7 @@ namespace AOLUtils
             while (iRun < AppContentBase.m_SSFlatLineCount && iRun < m_arrTrendVal.Length)
             {
                 iSlot = (iSlot == 0 ? m_arrTrendVal.Length : iSlot) - 1;
-                if (m_arrTrendQual[iSlot] == QualInitial || m_arrTrendVal[iSlot] != fValue)
+                if (m_arrTrendQual[iSlot] == (short)DataQuality.InitialValue || m_arrTrendVal[iSlot] != fValue)
                 {
                     break;
                 }
@@ -135,7 +133,7 @@ namespace AOLUtils
             EnsureTrendRing();
             int iPrev = (iTrendID == 0 ? m_arrTrendVal.Length : iTrendID) - 1;
             float fPrev = m_arrTrendVal[iPrev];
-            return SetHistoricalTrendValueAndQuality(iTrendID, fPrev, m_arrTrendQual[iPrev] != QualInitial && IsFlatLine(iTrendID, fPrev) ? QualFrozen : QualBad);
+            return SetHistoricalTrendValueAndQuality(iTrendID, fPrev, m_arrTrendQual[iPrev] != (short)DataQuality.InitialValue && IsFlatLine(iTrendID, fPrev) ? QualFrozen : QualBad);
         }
         public string SetHistoricalTrendValueAndQuality(int iTrendID, float fValue, short iQual)
         {
@@ -161,7 +159,7 @@ namespace AOLUtils
             SsdIndicator = 0;
             Trend = 0;
             NSSDBadTrendVals = 0;
-            SSDQual = QualUtils.QualInt2C(QualInitial);
+            SSDQual = QualUtils.QualInt2C((short)DataQuality.InitialValue);
             if (!m_bStartBackfill)
             {
                 ClearTrendRing();
@@ -170,7 +168,7 @@ namespace AOLUtils
         public void InitAvg()
         {
             Average = 0;
-            AvgQual = QualInitial;
+            AvgQual = (short)DataQuality.InitialValue;
             NAvgBadTrendVals = 0;
             if (!m_bStartBackfill)
             {
@@ -273,7 +271,7 @@ namespace AOLUtils
             }
             AppContentBase.m_MaximumVariation = Math.Max(AppContentBase.m_MaximumVariation, SsdIndicator);
             AppContentBase.m_MaximumDeviation = Math.Max(AppContentBase.m_MaximumDeviation, SSDev);
-            SSDQual = QualUtils.QualInt2C(sWhy == "" ? QualGood : QualBad);
+            SSDQual = QualUtils.QualInt2C(sWhy == "" ? (short)DataQuality.Good : QualBad);
             if (sWhy == "" || SSType == SSTypeNone)
             {
                 return;
@@ -329,7 +327,7 @@ namespace AOLUtils
                 dSum += AppContentBase.m_arrSSPV[i];
             }
             Average = (float)(dSum / iNGood);
-            AvgQual = QualGood;
+            AvgQual = (short)DataQuality.Good;
         }
     }
 }
