@@ -33,13 +33,6 @@ namespace WelveNex
                 DataSvrDLLAppContent.m_SSDRTConfigDataFilePathName = System.IO.Path.Combine(Utils.AppContentBase.ProjectTopDir, Utils.FileNames.SSDRTConfigDataFileName);
                 DataSvrDLLAppContent.m_SSDRTConfigLogFilePathName = System.IO.Path.Combine(Utils.AppContentBase.ProjectTopDir, Utils.FileNames.SSDRTConfigLogFileName);
 
-                sMsg = Utils.AppContentBase.InitializeNextRelatedNames(true);
-                if (sMsg != "")
-                {
-                    Utils.MessageUtils.LogMessageToSSDLog(Utils.AppContentBase.m_fnSSDLog, sMsg, true);
-                    sMsg = "";
-                }
-
                 Utils.AppContentBase.m_fnSSDLstIOLog = System.IO.Path.Combine(Utils.AppContentBase.ProjectTopDir, "SSDLstIO.log");
                 Utils.AppContentBase.m_fnSSDLog = System.IO.Path.Combine(Utils.AppContentBase.ProjectTopDir, "SsdLog.log");
                 DataSvrDLLAppContent.m_fnStatusTxt = System.IO.Path.Combine(Utils.AppContentBase.ProjectTopDir, "SsdStatus.txt");
@@ -54,6 +47,12 @@ namespace WelveNex
                 {
                     System.IO.File.Copy(DataSvrDLLAppContent.m_fnStatusTxt, DataSvrDLLAppContent.m_fnStatusTxt + ".bak", true);
                     System.IO.File.Delete(DataSvrDLLAppContent.m_fnStatusTxt);
+                }
+                sMsg = Utils.AppContentBase.InitializeNextRelatedNames(true);
+                if (sMsg != "")
+                {
+                    Utils.MessageUtils.LogMessageToSSDLog(Utils.AppContentBase.m_fnSSDLog, sMsg, true);
+                    sMsg = "";
                 }
                 sMsg = Utils.AppUtils.ModifyProjectName(Utils.AppContentBase.ProjectName, out m_ProjectNameModified);
                 if (sMsg != "")
@@ -237,7 +236,6 @@ namespace WelveNex
                 }
                 else
                 {
-                    bOneTimeInited = true;
                     Utils.AppContentBase.AOLApplicationType = Utils.AOLAppTypeEnum.DataServeAppMgrNew;
                     Utils.AppContentBase.ProcessID = Process.GetCurrentProcess().Id;
                     Utils.EncryptUtils.FormulaProtectionInit();
@@ -257,6 +255,7 @@ namespace WelveNex
                     {
                         DataSvrDLLAppContent.m_DataSvrDLLAppContent = new DataSvrDLLAppContent();
                     }
+                    bOneTimeInited = true;
                 }
             }
             catch (Exception exception)
@@ -1050,7 +1049,7 @@ namespace WelveNex
             }
             catch (Exception exception)
             {
-                String sErrMsg = exception.Message + "\r\n" + exception.StackTrace;
+                sMsg = exception.Message + "\r\n" + exception.StackTrace;
             }                
             return sMsg;
         }//RestoreFromProcVals
@@ -1185,6 +1184,12 @@ namespace WelveNex
                 Utils.AppUtils.LogDebugInfo(sDebugFilePathName, sMsgL);
 
                 String sErr = DataSvrDLLAppContent.m_AOLDCOM.SetSSDObj(Utils.AppContentBase.ProjectName, ref oSSDObj);
+                if (sErr != "")
+                {
+                    sMsg = sErr;
+                    Utils.AppUtils.LogDebugInfo(sDebugFilePathName, sMsg);
+                    goto L0;
+                }
                 sMsgL = "ApoDSvr: SendSSDObjToSvc: " + AOLLocalization.Properties.Resources.SSDObjectSentToService;
                 Utils.AppUtils.LogDebugInfo(sDebugFilePathName, sMsgL);
             }

@@ -70,12 +70,12 @@ namespace WelveNex
                     // m_TrendValueCount samples back from the last data server reading, at
                     // m_SSColFreq minutes each. Example: 4 values at 2 minutes gives an end time 8
                     // minutes before that reading.
-                    tagCVTB.m_EndTime = m_TimeOfLastDataServerReading.AddMinutes((-tagCVTB.m_TrendValueCount * (int)AppContentBase.m_SSColFreq));
+                    tagCVTB.m_EndTime = m_TimeOfLastDataServerReading.AddMinutes((-tagCVTB.m_TrendValueCount * AppContentBase.m_SSColFreq));
                     // The start time reaches 15 minutes further back than the points strictly
                     // needed, so a sample exists before the first expected slot and can be carried
                     // forward into it. Example: with 10 points needed at a 1-minute frequency, the
                     // window starts 25 minutes before m_EndTime.
-                    tagCVTB.m_StartTime = tagCVTB.m_EndTime.AddMinutes((-tagCVTB.m_AdditionalPointsNeeded * (int)AppContentBase.m_SSColFreq - 15)); // Added middle 15 min.
+                    tagCVTB.m_StartTime = tagCVTB.m_EndTime.AddMinutes((-tagCVTB.m_AdditionalPointsNeeded * AppContentBase.m_SSColFreq - 15)); // Added middle 15 min.
                     // Adds the slot count covered by the extra 15 minutes. The Math.Max guard
                     // keeps a zero or sub-minute frequency from dividing by zero or inflating the
                     // count. Example: at a 5-minute frequency this adds 3 points; at 0.5 it adds
@@ -263,7 +263,7 @@ namespace WelveNex
                         // wrapping past zero, to find the first slot to fill. dtExpectedTime is
                         // that slot's timestamp.
                         int iLifeWinLen = tagCVTB.m_AdditionalPointsNeeded - 1;
-                        dtExpectedTime = tagCVTB.m_EndTime.AddMinutes(-iLifeWinLen * (int)AppContentBase.m_SSColFreq);
+                        dtExpectedTime = tagCVTB.m_EndTime.AddMinutes(-iLifeWinLen * AppContentBase.m_SSColFreq);
                         if (iUsedEndPoint >= iLifeWinLen)
                         {
                             iUsedStartPoint = iUsedEndPoint - iLifeWinLen;
@@ -277,7 +277,7 @@ namespace WelveNex
                         // instead of being written.
                         iPrevVal = 1e+35f;
                         iPrevQuality = 1;
-                        var iNumInterval = (int)AppContentBase.m_SSColFreq;
+                        var iNumInterval = AppContentBase.m_SSColFreq;
                         // Walks the historian samples in time order, filling trend slots one
                         // sampling interval apart, from dtExpectedTime onward. A sample later than
                         // the expected time fills each skipped slot with the previous sample's

@@ -433,7 +433,7 @@ namespace WelveNex
                 // This row has the same value as the one above it, given in data collections
                 // instead of minutes.
                 os[0] = Resources.CalculationsPerformedEveryColon;
-                os[1] = Convert.ToString(m_SSCalcFreq);
+                os[1] = Convert.ToString(m_nCycle);
                 os[2] = Resources.DataCollectionS;
                 sa[ir] = string.Join("\t", os);
                 ir += 1;

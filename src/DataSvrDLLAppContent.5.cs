@@ -58,8 +58,8 @@ namespace WelveNex
                     if (TagCVTB_clsCurrent.ShouldHaveAverage)
                     {
                         WinLen = GetWinLen(TagCVTB_clsCurrent.AveragePeriod);
-                        // not valid current time
-                        if (m_CurrentTrendCount < WinLen - m_SSMaxBadValues 
+                        // a full enough window, or a bad current value
+                        if (m_CurrentTrendCount >= WinLen - m_SSMaxBadValues 
                             || QualUtils.GoodQual(TagCVTB_clsCurrent.ValQual) != 1)
                         {
                             // Within that case, the row is added only if the average is bad, the

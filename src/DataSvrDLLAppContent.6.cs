@@ -236,7 +236,7 @@ namespace WelveNex
                     }
 
                     m_dicSigTIDSignal = new Dictionary<int, AOLSignal>();
-                    m_dicPWSigNameTID = new Dictionary<string, int>();
+                    m_dicPWSigNameTID = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
                     sCmd = "SELECT * FROM SigTIDs ORDER BY TID";
                     sRet = SQLDBUtils.GetCliRS(cn, sCmd, out dtSigTID);

@@ -168,10 +168,6 @@ namespace WelveNex
 
           if (!m_StatisticsInitialized)
           {
-            // Set before the file is loaded, so this branch runs only once per process unless the
-            // flag is cleared again.
-            m_StatisticsInitialized = true;
-
             // Load the statistics saved earlier, or start new ones
             if (!File.Exists(m_fnSsdStats))
             {
@@ -184,6 +180,9 @@ namespace WelveNex
               m_SSDStatistics = (SSDStatistics)formatter.Deserialize(streamWrite);
               streamWrite.Close();streamWrite = null;
             }
+            // Set once the statistics are loaded, so a load that failed is tried again on the
+            // next call.
+            m_StatisticsInitialized = true;
 
             // Minutes passed since the last call are recorded as not steady state
             iCyclesPassed = (int)((dInterval - m_SSDStatistics.TimeOfLastUpdateStatisticsCall) * 24.0 * 60.0);
@@ -373,8 +372,16 @@ namespace WelveNex
             streamWrite.Close();streamWrite = null;
 
             // Copy over T file
-            if (File.Exists(m_fnSsdStats)) File.Delete(m_fnSsdStats);
-            File.Move(m_fnSsdTStats, m_fnSsdStats);
+            errorCode = 0;
+            try
+            {
+              if (File.Exists(m_fnSsdStats)) File.Delete(m_fnSsdStats);
+              File.Move(m_fnSsdTStats, m_fnSsdStats);
+            }
+            catch (Exception)
+            {
+              errorCode = -15;
+            }
 
             if (errorCode != 0)
             {

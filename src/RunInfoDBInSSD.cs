@@ -533,8 +533,9 @@ namespace WelveNex
                         if (sRet.Length > 0)
                             goto MyEnd;
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        sRet = ex.Message + "\r\n" + ex.StackTrace;
                         goto MyEnd;
                     }
                 }

@@ -273,7 +273,8 @@ namespace WelveNex
         /// <summary>
         /// Drives SSD cycles on its own thread until m_SsdTimerEnabled turns false. Each cycle is
         /// aligned to a wall-clock boundary of m_fDataColIntervalInMins minutes, shifted by
-        /// m_SSOffset seconds. Any exception ends the loop, and with it all later cycles.
+        /// m_SSOffset seconds. Any exception ends the loop, and with it all later cycles, until
+        /// StartSSD starts it again.
         /// </summary>
         static void SSDCycle()
         {    
@@ -303,8 +304,8 @@ namespace WelveNex
                     // offset 0 gives 36120.
                     double partialDay = (partialDaytemp * 3600 * 24) - Convert.ToDouble(DataSvrDLLAppContent.m_SSOffset);
                     // Seconds until the next interval boundary. For example, 36120 / 300 = 120.4,
-                    // which converts to 120; then (120 + 1) * 300 - 36120 = 180 seconds to wait.
-                    dNextMin = ((Convert.ToInt32(partialDay / dDaysTillNextCycle) + 1) * dDaysTillNextCycle) - partialDay;
+                    // which floors to 120; then (120 + 1) * 300 - 36120 = 180 seconds to wait.
+                    dNextMin = ((Convert.ToInt32(Math.Floor(partialDay / dDaysTillNextCycle)) + 1) * dDaysTillNextCycle) - partialDay;
 
                     // If more than one interval has passed since dLastTime, the cycle runs at once
                     // without waiting. dLastTime is then set back to the boundary just passed, so
@@ -342,6 +343,8 @@ namespace WelveNex
             {
                 sErr += "\r\nRoutine= " + MethodInfo.GetCurrentMethod().ReflectedType.Name + "." +
                          MethodInfo.GetCurrentMethod().ToString();
+                MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, sErr, true);
+                SSDIsRunning = false;
             }
 
         }

@@ -221,6 +221,10 @@ namespace DataSvrDLL.Tests
                 Assert.Equal("GRADE-B", xAI.CharVal);
                 Assert.Equal(0, xAI.ValQual);
                 Assert.Equal((short)DataQuality.InitialValue, AppContentBase.m_dicTIDTagCVTB["102"].ValQual);
+
+                // A tag listed in the CVTB without its entry fails the save, and says so.
+                AppContentBase.m_lstTagCVTBTID.Add("999");
+                Assert.Contains("TagValToTable", RunInfoDBInSSD.TagValToTable());
             }
         }
 

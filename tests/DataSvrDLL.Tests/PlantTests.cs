@@ -152,6 +152,10 @@ namespace DataSvrDLL.Tests
             fValue = 0;
             Assert.Equal("", m_DM.GetSigVal("SigWriteSup", ref fValue));
             Assert.Equal(0.5f, fValue);
+            // Signal names are found whatever their letter case.
+            fValue = 0;
+            Assert.Equal("", m_DM.ReadSig("SIGWRITESUP", ref fValue));
+            Assert.Equal(0.5f, fValue);
 
             int iLines = Lines("DCS1").Length;
             int iStatus;

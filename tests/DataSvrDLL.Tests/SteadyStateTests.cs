@@ -16,7 +16,7 @@ namespace DataSvrDLL.Tests
     public class SteadyStateTests : IDisposable
     {
         // A collection every 1.2 s, an analysis every cycle, a one-minute window (50 slots) that
-        // may miss 48 values, no history backfill (it needs whole minutes) and no flat-line rule.
+        // may miss 48 values, no history backfill and no flat-line rule.
         private const string FastSetup = "UPDATE Setup SET SSColFreq = 0.02, SSCalcFreq = 0.02, SSCycleTol = 100, SSResFreq = 100, " +
             "SSMaxBADVALues = 48, SSFlatLineCount = 0; UPDATE Tags SET ReadyToBackup = 0; " +
             "UPDATE Tags SET SSTimeSpan = 1 WHERE SSTimeSpan > 0; UPDATE Tags SET AveragePeriod = 1 WHERE ShouldHaveAverage = 1;";
@@ -285,6 +285,34 @@ namespace DataSvrDLL.Tests
         }
 
         [Fact]
+        public void TheAverageProblemTableListsABadAverageOfATagWhoseValueIsGood()
+        {
+            ResetRules();
+            TagCVTB xTag = NewTag(1, 0);
+            xTag.AveragePeriod = 5;
+            xTag.ShouldHaveAverage = true;
+            AppContentBase.m_lstAvgTagTID.Add("1");
+            // The window holds 1, bad, bad, bad, 1: a bad average while the current value is good.
+            Collect(new[] { xTag }, (t, c) => c == 0 || c == 4 ? 1 : float.NaN, 5);
+            xTag.CalcAvg();
+            Assert.Equal(1, xTag.AvgQual);
+            DataSvrDLLAppContent.m_fnStatusTxt = Path.Combine(Path.GetTempPath(), "SsdStatus" + Guid.NewGuid().ToString("N") + ".txt");
+            int iStatus = 0;
+            try
+            {
+                Assert.Equal("", DataSvrDLLAppContent.SsdRptNew(0, 0, 0, 0, ref iStatus));
+                string[] arrRows = File.ReadAllText(DataSvrDLLAppContent.m_fnStatusTxt).Split(new[] { "\r\nTable-\r\n" }, StringSplitOptions.None)[7]
+                    .Split(new[] { "\r\n" }, StringSplitOptions.None);
+                Assert.Equal("1", arrRows[0]);
+                Assert.StartsWith("T1\t3\t*\t" + Res.Bad + "\t1\t", arrRows[2]);
+            }
+            finally
+            {
+                File.Delete(DataSvrDLLAppContent.m_fnStatusTxt);
+            }
+        }
+
+        [Fact]
         public void FlatLineRuleMarksRepeatedValuesFrozen()
         {
             ResetRules();
@@ -388,6 +416,54 @@ namespace DataSvrDLL.Tests
         }
 
         [Fact]
+        public void TheCycleComesAtTheNextBoundaryAndALoopThatFailedCanBeStartedAgain()
+        {
+            // A collection every 6 s, counted from the top of the minute.
+            Load(FastSetup + " UPDATE Setup SET SSColFreq = 0.1, SSCalcFreq = 0.1, SSOffset = 0;");
+            // Started late in an interval, the first cycle comes at the next boundary.
+            while (DateTime.Now.TimeOfDay.TotalSeconds % 6 < 4.5 || DateTime.Now.TimeOfDay.TotalSeconds % 6 > 5)
+            {
+                Thread.Sleep(20);
+            }
+            double dStart = DateTime.Now.ToOADate();
+            double dBefore = DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle;
+            Assert.Equal("", m_DM.StartSSD());
+            WaitFor(() => DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle != dBefore);
+            Assert.InRange((DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle - dStart) * 86400, 0, 3);
+            Assert.Equal("", m_DM.StopSSD());
+
+            // A failure in the timing loop is logged and ends the run, so it can be started again.
+            DataSvrDLLAppContent.m_fDataColIntervalInMins = 0;
+            Assert.Equal("", m_DM.StartSSD());
+            WaitFor(() => !SSDManager.SSDIsRunning);
+            Assert.Contains("SSDManager.Void SSDCycle()", File.ReadAllText(AppContentBase.m_fnSSDLog));
+            DataSvrDLLAppContent.m_fDataColIntervalInMins = 0.1f;
+            dBefore = DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle;
+            Assert.Equal("", m_DM.StartSSD());
+            WaitFor(() => DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle != dBefore);
+        }
+
+        [Fact]
+        public void StatisticsThatCouldNotBeReadAreReadAgainOnTheNextCall()
+        {
+            Load(FastSetup);
+            DataSvrDLLAppContent.m_SSDStatistics = null;
+            File.WriteAllText(InTop("ssdstats.dat"), "not statistics");
+            float[] arrStats = new float[4];
+            int iStatus;
+            DataSvrDLLAppContent.UpdateStatistics(StatisticsUpdateFlagEnum.ConnectedUpdateWithSS, ref arrStats, out iStatus);
+            Assert.Contains("UpdateStatistics", File.ReadAllText(AppContentBase.m_fnSSDLog));
+            // Once the file is gone, new statistics start and are saved within five calls.
+            File.Delete(InTop("ssdstats.dat"));
+            for (int i = 0; i < 5; i++)
+            {
+                DataSvrDLLAppContent.UpdateStatistics(StatisticsUpdateFlagEnum.ConnectedUpdateWithSS, ref arrStats, out iStatus);
+                Assert.Equal(0, iStatus);
+            }
+            Assert.True(File.Exists(InTop("ssdstats.dat")));
+        }
+
+        [Fact]
         public void SigForceSSForcesASteadyResultAndIsWrittenBackAsZero()
         {
             // Analyses only when forced; with one sample in a window of 50 every tag is bad.
@@ -448,6 +524,34 @@ namespace DataSvrDLL.Tests
             Assert.Equal(new[] { 100f, 100 + Math.Max(0, 1 - iLate), 125 - iLate },
                 new[] { xTag.GetTrendVal(iLast), xTag.GetTrendVal(iLast - 1), xTag.GetTrendVal(iLast - 25) });
             Assert.Equal(0, AppContentBase.m_dicTIDTagCVTB["102"].m_TrendValueCount);
+            m_DM.UnloadSSD();
+            m_Project.Dispose();
+
+            // At half a minute a collection: one sample every 30 s (value 100 + half minutes ago),
+            // 20 + 1 + 15 slots, half a minute apart.
+            m_Project = new TestProject();
+            m_Project.Sql("UPDATE Setup SET SSColFreq = 0.5");
+            for (int k = 60; k >= 0; k--)
+            {
+                Feed("HIST1", "FI101", (100 + k).ToString(CultureInfo.InvariantCulture), dtMinute.AddSeconds(-30 * k));
+            }
+            m_DM = m_Project.Open();
+            m_DM.ExeAgent = new ExeAgent();
+            string sLoad = null;
+            Thread xLoad = new Thread(() => sLoad = m_DM.LoadSSD()) { IsBackground = true };
+            xLoad.Start();
+            bool bEnded = xLoad.Join(TimeSpan.FromSeconds(60));
+            if (!bEnded)
+            {
+                xLoad.Abort();
+            }
+            Assert.True(bEnded, "the backfill does not end");
+            Assert.Equal("", sLoad);
+            xTag = AppContentBase.m_dicTIDTagCVTB["101"];
+            iLast = AppContentBase.m_NumDataPoints - 1;
+            iLate = (int)(DataSvrDLLAppContent.m_TimeOfLastDataServerReading - dtMinute).TotalMinutes;
+            Assert.Equal(36, xTag.m_TrendValueCount);
+            Assert.Equal(new[] { 100f, 135 - 2 * iLate }, new[] { xTag.GetTrendVal(iLast), xTag.GetTrendVal(iLast - 35) });
         }
     }
 }
