@@ -283,8 +283,8 @@ namespace WelveNex
                                 tagCVTB.Value = rValue;
                             }
                         }
-                        // Add throws if two rows share a signal name. The catch then ends the load
-                        // with that exception text.
+                        // Add throws if two rows share a signal name, in any letter case. The catch
+                        // then ends the load with that exception text.
                         m_dicPWSigNameTID.Add(tmpAOLSignal.Name, tmpAOLSignal.TID);
                     }
                     dtSigTID.Clear();
