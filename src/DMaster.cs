@@ -277,14 +277,14 @@ namespace WelveNex
                 xTagInfo.Qual = xTagCVTB.ValQual;
                 xTagInfo.SsdQual = xTagCVTB.SSDQual;
                 xTagInfo.CharVal = xTagCVTB.CharVal;
-                xTagInfo.TagType = (Utils.TagTypeConst)(int)xTagCVTB.TagType;
+                xTagInfo.TagType = (Utils.TagTypeConst)xTagCVTB.TagType;
                 xTagInfo.Average = xTagCVTB.Average;
                 xTagInfo.AvgQual = xTagCVTB.AvgQual;
                 xTagInfo.SSDevStatFlag = Utils.AppContentBase.m_SSDevStatFlag;
                 xTagInfo.SSDev = xTagCVTB.SSDev;
                 xTagInfo.SsdIndicator = xTagCVTB.SsdIndicator;
                 xTagInfo.SSTimeSpan = xTagCVTB.SSTimeSpan;
-                xTagInfo.AveragePeriod = (int)xTagCVTB.AveragePeriod;
+                xTagInfo.AveragePeriod = xTagCVTB.AveragePeriod;
                 xTagInfo.ValueDataType = xTagCVTB.ValueDataType;
 
                 if (xTagInfo.RequireCfgInfo == true)
@@ -328,11 +328,11 @@ namespace WelveNex
             iValueDataType = xTagCVTB.ValueDataType;
             xTagInfo.ValueDataType = iValueDataType;
 
-            if (iValueDataType == 4)
+            if (iValueDataType == (short)Utils.TagDataType.PDString)
             {
                 xTagCVTB.CharVal = sVal;
             }
-            else if(iValueDataType == 2)
+            else if(iValueDataType == (short)Utils.TagDataType.PDNumeric)
             {
                 if (double.TryParse(sVal, NumberStyles.Any, CultureInfo.InvariantCulture, out dSetValue))
                 {
@@ -607,7 +607,7 @@ namespace WelveNex
                             Utils.TagCVTB xTagTIDCVTB = Utils.AppContentBase.m_dicTIDTagCVTB[sTagID];
                             if (Utils.QualUtils.GoodQual(xTagTIDCVTB.ValQual) == 0)
                             {
-                                xTagTIDCVTB.ValQual = 0;
+                                xTagTIDCVTB.ValQual = (short)Utils.DataQuality.Good;
                                 xTagTIDCVTB.Value = xTIDTestValue.Item2;
                                 xTagTIDCVTB.CharVal = xTIDTestValue.Item3;
                             }
@@ -892,13 +892,13 @@ namespace WelveNex
         {
             
             string sMsg = "";
-            short iIsString = 0;
+            short iValueDataType = 0;
             try
             {
                 
                 if (Utils.AppContentBase.m_dicTIDTagCVTB.ContainsKey(sTID))
                 {
-                    iIsString = Utils.AppContentBase.m_dicTIDTagCVTB[sTID].ValueDataType;
+                    iValueDataType = Utils.AppContentBase.m_dicTIDTagCVTB[sTID].ValueDataType;
                 }
             }
             catch (Exception exception)
@@ -910,7 +910,7 @@ namespace WelveNex
             {
                 sMsg += "\r\nRoutine=" + MethodBase.GetCurrentMethod().ReflectedType.Name + "." + MethodBase.GetCurrentMethod().ToString();
             }
-            return iIsString;
+            return iValueDataType;
         }
 
         public String GetTrendValsForTags(Int16 NTags, ref String[] TNames, ref String[] TIDs, out float[] TVals, out float fSSCalcFreq)
@@ -919,7 +919,7 @@ namespace WelveNex
             string sMsg = "";
             int iSampleNum, i;
             Utils.TagCVTB xTagCVTB;
-            int iampleN, it;
+            int iTrendID, iOffset;
             TVals = null;
             fSSCalcFreq = Utils.AppContentBase.m_SSCalcFreq;
             try
@@ -943,15 +943,15 @@ namespace WelveNex
                 {
                     xTagCVTB = Utils.AppContentBase.m_dicTIDTagCVTB[TIDs[i]];
                     TNames[i] = xTagCVTB.Name;
-                    iampleN = Utils.AppContentBase.m_CurrentTrendID;
-                    it = i * iSampleNum;
+                    iTrendID = Utils.AppContentBase.m_CurrentTrendID;
+                    iOffset = i * iSampleNum;
                     for (int iE = iSampleNum-1; iE >= 0; iE--)
                     {
-                        TVals[iE + it] = xTagCVTB.GetTrendVal((int)iampleN);
-                        iampleN--;
-                        if (iampleN == -1)
+                        TVals[iE + iOffset] = xTagCVTB.GetTrendVal(iTrendID);
+                        iTrendID--;
+                        if (iTrendID == -1)
                         {
-                            iampleN = Utils.AppContentBase.m_NumDataPoints - 1;
+                            iTrendID = Utils.AppContentBase.m_NumDataPoints - 1;
                         }
                     }
                 }
@@ -1059,7 +1059,7 @@ namespace WelveNex
             ostat = (int)ErrorCode.DLL_OK;
             try
             {
-                sMsg = DataSvrDLLAppContent.ApoSigIO((int)Utils.AOLConstants.AOLSigWriteIO, sSigName, ref fSigVal, out ostat);
+                sMsg = DataSvrDLLAppContent.ApoSigIO(Utils.AOLConstants.AOLSigWriteIO, sSigName, ref fSigVal, out ostat);
 
                 if (sMsg != "")
                 {

@@ -138,7 +138,7 @@ namespace WelveNex
                         MessageUtils.LogMessageToSSDLog(m_fnSSDLog, String.Join("\r\n", listRes) + "\r\n", false);
                         goto errLabel;
                     }
-                    else if(m_MessageLevel >= 2)
+                    else if(m_MessageLevel >= MessageLevelValueUserInfo)
                     {
                         MessageUtils.LogMessageToSSDLog(m_fnSSDLog, String.Join("\r\n", listRes) + "\r\n", false);
                     }
@@ -171,7 +171,7 @@ namespace WelveNex
                 // Waits until the engine's locker file is gone before the engine's "next" files
                 // are written. bCfgDBChanged tells whether the engine should get the new
                 // configuration.
-                functionReturnValue = WaitForLokcerFileToDisappear(Engine_Next_LockerFilePathName, SSD_Next_LockerFilePathName, out bCfgDBChanged);
+                functionReturnValue = WaitForLockerFileToDisappear(Engine_Next_LockerFilePathName, SSD_Next_LockerFilePathName, out bCfgDBChanged);
                 if (functionReturnValue != "")
                 {
                     goto errLabel;
@@ -577,7 +577,7 @@ namespace WelveNex
                 sa[ir] = string.Join("\t", os);
                 ir += 1;
                 // The excluded counts must be fetched before the count rows below, which use them.
-                GetExlcudedOunt(out iNeh, out iNeavg, out iNehor, out iNehtd, out iNehsd);
+                GetExcludedCount(out iNeh, out iNeavg, out iNehor, out iNehtd, out iNehsd);
                 os[0] = Resources.TotalNumberOfSSDPoints;
                 os[1] = Convert.ToString(m_lstSSDTagTID.Count());
                 os[2] = string.Format(Resources.OfThemFromExcludedTagSections, Convert.ToString(iNeh));

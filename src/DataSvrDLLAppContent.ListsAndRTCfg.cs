@@ -818,7 +818,7 @@ namespace WelveNex
 
             // Now write the Disable Cimio flag
             float fValue = AppContentBase.m_DisableCimio;
-            sReturn = ApoSigIO(2, "SigRunMode",
+            sReturn = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigRunMode",
                 ref fValue, out iResult);
             if (sReturn != "")
             {

@@ -122,7 +122,7 @@ namespace WelveNex
                 MessageUtils.LogMessageToSSDLog(m_fnSSDLog, sRet, true);
             }
         }
-        public static void GetExlcudedOunt(out int iNeh, out int iNeavg, out int iNehor, out int iNehtd, out int iNehsd)
+        public static void GetExcludedCount(out int iNeh, out int iNeavg, out int iNehor, out int iNehtd, out int iNehsd)
         {
             iNeh = m_lstSSDTagTID.FindAll(s => m_dicTIDTagCVTB[s].Excluded).Count;
             iNeavg = m_lstAvgTagTID.FindAll(s => m_dicTIDTagCVTB[s].Excluded).Count;

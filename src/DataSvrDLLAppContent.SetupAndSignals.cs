@@ -295,7 +295,7 @@ namespace WelveNex
                     // lookups by name therefore reach only SigTIDs rows.
                     foreach (ModelRT tmpModelRT in m_dicMIDModelRT.Values)
                     {
-                        foreach (var keyValue in tmpModelRT.m_dicSigNameUAOLSingal)
+                        foreach (var keyValue in tmpModelRT.m_dicSigNameUAOLSignal)
                         {
                             sRet = CheckDoubleUseOfSignalTag(keyValue.Value);
                             if (sRet != "")
@@ -488,7 +488,7 @@ namespace WelveNex
                             // happens. The cached value has already been updated above.
                             if (WritebackSuppressed)
                             {
-                                if (m_MessageLevel >= 3)
+                                if (m_MessageLevel >= Enums.MessageLevel.Verbose)
                                 {
                                     sErr = string.Format(Resources.WriteSuppressIsEnabledTagValueForSignalIsNotSentBackToHistorian, tagCVTB.Name, sSigName);
                                     MessageUtils.LogMessageToSSDLog(m_fnSSDLog, sErr, true);
@@ -841,10 +841,10 @@ namespace WelveNex
                 // case.
                 string sSigUName = sSigName.ToUpper();
 
-                if (tmpModelRT.m_dicSigNameUAOLSingal.ContainsKey(sSigUName) == false)
+                if (tmpModelRT.m_dicSigNameUAOLSignal.ContainsKey(sSigUName) == false)
                     goto LError;
 
-                int iTID = tmpModelRT.m_dicSigNameUAOLSingal[sSigUName].TID;
+                int iTID = tmpModelRT.m_dicSigNameUAOLSignal[sSigUName].TID;
                 if (iTID == 0)
                     goto LError;
 

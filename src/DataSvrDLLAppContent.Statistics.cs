@@ -313,10 +313,9 @@ namespace WelveNex
           // Write back statistics to memory tags
           if (m_dicPWSigNameTID["SigPcntSSLast24"] > 0)
           {
-            // The first argument of 2 is passed to ApoSigIO for each of these writes. An error is
-            // both logged and queued as a message, and strTemp is cleared so the finally block
-            // does not log it again.
-            strTemp = ApoSigIO(2, "SigPcntSSLast24", ref fTotalSSPercentage, out errorCode);
+            // An error of each write is both logged and queued as a message, and strTemp is
+            // cleared so the finally block does not log it again.
+            strTemp = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigPcntSSLast24", ref fTotalSSPercentage, out errorCode);
             if (strTemp != "")
             {
               if (errorCode != 0) strTemp += "\r\n" + AOLLocalization.Properties.Resources.ErrorCode + " " + errorCode;
@@ -328,7 +327,7 @@ namespace WelveNex
           }
           if (m_dicPWSigNameTID["SigPcntSSCurMon"] > 0)
           {
-            strTemp = ApoSigIO(2, "SigPcntSSCurMon", ref fPercentageCurMon, out errorCode);
+            strTemp = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigPcntSSCurMon", ref fPercentageCurMon, out errorCode);
             if (strTemp != "")
             {
               if (errorCode != 0) strTemp += "\r\n" + AOLLocalization.Properties.Resources.ErrorCode + " " + errorCode;
@@ -340,7 +339,7 @@ namespace WelveNex
           }
           if (m_dicPWSigNameTID["SigPcntSSLastMon"] > 0)
           {
-            strTemp = ApoSigIO(2, "SigPcntSSLastMon", ref fPercentageLastMon, out errorCode);
+            strTemp = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigPcntSSLastMon", ref fPercentageLastMon, out errorCode);
             if (strTemp != "")
             {
               if (errorCode != 0) strTemp += "\r\n" + AOLLocalization.Properties.Resources.ErrorCode + " " + errorCode;

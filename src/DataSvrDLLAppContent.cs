@@ -389,28 +389,28 @@ namespace WelveNex
 
                 // Each signal write stops the flush at the first failure; later signals and the
                 // buffer resets are then not done.
-                if (!string.IsNullOrEmpty(status = ApoSigIO(2, "SigInitSS", ref xSig, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigInitSS", ref xSig, out iWriteSuppressionFlag)))
                 {
                     status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigInitSS" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
                         + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
                     goto FIN;
                 }
 
-                if (!string.IsNullOrEmpty(status = ApoSigIO(2, "SigResolveSS", ref xSigResolve, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigResolveSS", ref xSigResolve, out iWriteSuppressionFlag)))
                 {
                     status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigResolveSS" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
                         + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
                     goto FIN;
                 }
 
-                if (!string.IsNullOrEmpty(status = ApoSigIO(2, "SigForceSS", ref xSigForce, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigForceSS", ref xSigForce, out iWriteSuppressionFlag)))
                 {
                     status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigForceSS" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
                         + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
                     goto FIN;
                 }
 
-                if (!string.IsNullOrEmpty(status = ApoSigIO(2, "SigSSDetect", ref AppContentBase.m_SteadyState, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigSSDetect", ref AppContentBase.m_SteadyState, out iWriteSuppressionFlag)))
                 {
                     status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigSSDetect" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
                         + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
@@ -418,7 +418,7 @@ namespace WelveNex
                 }
 
            
-                if (!string.IsNullOrEmpty(status = ApoSigIO(2, "SigRmpSSDetect", ref AppContentBase.m_RampSS, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigRmpSSDetect", ref AppContentBase.m_RampSS, out iWriteSuppressionFlag)))
                 {
                     status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigRmpSSDetect" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
                         + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
@@ -428,7 +428,7 @@ namespace WelveNex
                 //  Reset Minor Scan and Major Scan Cycle Counter
                 m_iCycle = 0;
                 m_inCycle = 0;
-                AppContentBase.ReinitializeTrendIDAndCound();
+                AppContentBase.ReinitializeTrendIDAndCount();
                 foreach (var sTID in AppContentBase.m_lstSSDTagTID)
                 {
                     // Every TID in these lists must have a buffer in m_dicTIDTagCVTB, or the
@@ -583,7 +583,7 @@ namespace WelveNex
                     sigNameUC = sigName.ToUpper();
 
                     // Names are matched in upper case, so the lookup ignores case.
-                    if (!xModel.m_dicSigNameUAOLSingal.ContainsKey(sigNameUC))
+                    if (!xModel.m_dicSigNameUAOLSignal.ContainsKey(sigNameUC))
                     {
                         // The first unknown signal stops the scan; signals already assigned keep
                         // their MID and TID.
@@ -592,7 +592,7 @@ namespace WelveNex
                     }
                     else
                     {
-                        AOLSignal xSig = xModel.m_dicSigNameUAOLSingal[sigNameUC];
+                        AOLSignal xSig = xModel.m_dicSigNameUAOLSignal[sigNameUC];
                         xSig.MID = model_MID;
                         xSig.TID = (int)rsSig["TID"];
                     }
@@ -655,7 +655,7 @@ namespace WelveNex
             stat = 0;
             try
             {
-                msg = ApoSigIO(1, "SigWriteSup", ref xSig, out stat);
+                msg = ApoSigIO(AOLConstants.AOLSigReadIO, "SigWriteSup", ref xSig, out stat);
                 if (msg != "")
                 {
                     msg = msg + "\r\n" + string.Format(StringTable.ERRORGettingSignal, "SigWriteSup") + ((stat == 0) ? "" : ".  "

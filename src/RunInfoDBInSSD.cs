@@ -26,7 +26,7 @@ namespace WelveNex
             }
             return string.Empty;
         }
-        public static string AddDataToRunInfoDBFromFile(string sWorkDir, string sFieldTerminater, string sSchemaIni, string sFileContent, string sFlds)
+        public static string AddDataToRunInfoDBFromFile(string sWorkDir, string sFieldTerminator, string sSchemaIni, string sFileContent, string sFlds)
         {
             string sRet = string.Empty;
 
@@ -36,7 +36,7 @@ namespace WelveNex
                 string sSQLDest = $"ProcessValues ({sFlds})";
                 string sSQLSource = $"SELECT {sFlds}";
 
-                sRet = SQLDBUtils.AddNewRsFromContentStringViaCN(RunInfoDBUtils.m_cnRunInfoDBSQL, sWorkDir, sFieldTerminater, sSchemaIni, sTN, sFileContent, sSQLDest, sSQLSource);
+                sRet = SQLDBUtils.AddNewRsFromContentStringViaCN(RunInfoDBUtils.m_cnRunInfoDBSQL, sWorkDir, sFieldTerminator, sSchemaIni, sTN, sFileContent, sSQLDest, sSQLSource);
             }
             catch (Exception ex)
             {
@@ -140,7 +140,7 @@ namespace WelveNex
 
             SqlConnection cn = null;
             string sWork = string.Empty;
-            string sTmp = string.Empty;
+            string sSQL = string.Empty;
 
             lock (typeof(RunInfoDBInSSD))
             {
@@ -185,9 +185,9 @@ namespace WelveNex
                     cn = new SqlConnection(SQLDBUtils.GetConnectionString(AppContentBase.RunInfoDBPathName));
                     cn.Open();
 
-                    sTmp = $"DELETE FROM {sTxtFileNameWithoutExt}";
+                    sSQL = $"DELETE FROM {sTxtFileNameWithoutExt}";
                     sSQLConfirm = $"SELECT COUNT(*) As MyCount FROM {sTxtFileNameWithoutExt}";
-                    sRet = SQLDBUtils.ChangeAndConfirm(cn, sTmp, sSQLConfirm, 0);
+                    sRet = SQLDBUtils.ChangeAndConfirm(cn, sSQL, sSQLConfirm, 0);
                     if (sRet.Length > 0)
                         goto MyEnd;
                     SQLDBUtils.CloseDBConnection(ref cn);
@@ -275,7 +275,7 @@ namespace WelveNex
             }
         }
 
-        public static string DumpProcVals(string ClientFolderName, bool bOverride, bool bForDump, ref bool bFielExist)
+        public static string DumpProcVals(string ClientFolderName, bool bOverride, bool bForDump, ref bool bFileExist)
         {
             lock (typeof(RunInfoDBInSSD))
             {
@@ -297,7 +297,7 @@ namespace WelveNex
                     sTxtFileNameWithoutExt = "ProcessValues";
                     sTxtFileName = $"{sTxtFileNameWithoutExt}.txt";
 
-                    bFielExist = false;
+                    bFileExist = false;
 
                     sRet = AppUtils.CheckWorkDir(AppContentBase.AOLSysWorkDir);
                     if (sRet.Length > 0)
@@ -328,8 +328,8 @@ namespace WelveNex
 
                     if (!bOverride & bForDump)
                     {
-                        bFielExist = File.Exists(sDestFileName);
-                        if (bFielExist)
+                        bFileExist = File.Exists(sDestFileName);
+                        if (bFileExist)
                         {
                             goto MyEnd;
                         }
@@ -469,13 +469,13 @@ namespace WelveNex
                     sArSavedVals.Add(string.Join("\t", sArFlds));
                     try
                     {
-                        foreach (string sUserID in AppContentBase.m_lstTagCVTBTID)
+                        foreach (string sTID in AppContentBase.m_lstTagCVTBTID)
                         {
-                            pTagCVTB = AppContentBase.m_dicTIDTagCVTB[sUserID];
+                            pTagCVTB = AppContentBase.m_dicTIDTagCVTB[sTID];
 
                             //resort record as given  in LinkDataServer.TagValsTemp table fields.
                             sArFlds[0] = pTagCVTB.TID.ToString();
-                            if (pTagCVTB.ValueDataType == 4)
+                            if (pTagCVTB.ValueDataType == (short)TagDataType.PDString)
                             {
                                 sArFlds[1] = (-9999f).ToString();
                                 sArFlds[2] = pTagCVTB.CharVal;
@@ -621,7 +621,7 @@ namespace WelveNex
 
             string sFileName = string.Empty;
 
-            bool bFielExist = false;
+            bool bFileExist = false;
 
             string[] sArAllLines = null;
             string[] sArFlds = null;
@@ -651,7 +651,7 @@ namespace WelveNex
                 }
 
                 //1. dump ProcessValues to txt file
-                sRet = DumpProcVals(ClientFolderName, true, false, ref bFielExist);
+                sRet = DumpProcVals(ClientFolderName, true, false, ref bFileExist);
                 if (sRet.Length > 0)
                 {
                     goto MyEnd;
@@ -699,9 +699,9 @@ namespace WelveNex
                             {
                                 if (j == iTagName)
                                 {
-                                    string sUserID = "";
+                                    string sVID = "";
                                     string sTagName = sArFlds[j];
-                                    sRet = NameUtils.RemoveVarPrefix(ref sTagName, ref sUserID);
+                                    sRet = NameUtils.RemoveVarPrefix(ref sTagName, ref sVID);
                                     if (sRet.Length > 0)
                                         goto MyEnd;
                                     sArFlds[j] = sTagName;

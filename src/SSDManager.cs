@@ -28,7 +28,7 @@ namespace WelveNex
         /// <summary>
         /// Number of consecutive cycles with an irregular time interval
         /// </summary>
-        static short iCntTooLow = 0;
+        static short iCntIrregular = 0;
         #endregion
         public static string KillSSD()
         {
@@ -66,7 +66,7 @@ namespace WelveNex
                 if (!m_SSDLoaded)
                     try
                     {
-                        Trace.WriteLine(string.Format("In SSDManager.LoadSSD"));
+                        Trace.WriteLine("In SSDManager.LoadSSD");
 
                         DataSvrDLLAppContent.m_ListStarted = false;
                         DataSvrDLLAppContent.m_InitSignalValues = true;
@@ -74,17 +74,17 @@ namespace WelveNex
                         DataSvrDLLAppContent.m_dicSigTIDSignal = new Dictionary<Int32, AOLSignal>();
                         DataSvrDLLAppContent.m_dicPWSigNameTID = new Dictionary<string, Int32>();
                         Lstio.apo_ignwrfails(1);
-                        Trace.WriteLine(string.Format("In SSDManager.LoadSSD after Lstio"));
+                        Trace.WriteLine("In SSDManager.LoadSSD after Lstio");
 
-                        AppContentBase.ReinitializeTrendIDAndCound();
+                        AppContentBase.ReinitializeTrendIDAndCount();
 
                         // The first cycle after loading skips the timing check, because there is
                         // no previous cycle to measure against.
                         DataSvrDLLAppContent.m_IsFirstSsdCycle = true;
-                        DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle = Convert.ToDouble(DateTime.Now.ToOADate());
+                        DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle = DateTime.Now.ToOADate();
                         DataSvrDLLAppContent.m_AbsorbedNewConfigInfoDuringLastCycle = false;
 
-                        Trace.WriteLine(string.Format("Before SSDFlush"));
+                        Trace.WriteLine("Before SSDFlush");
 
 
                         // If the flush fails, the session is unloaded and m_SSDLoaded stays false,
@@ -281,10 +281,10 @@ namespace WelveNex
             string sErr = "";
 
             double dTimeNow = 0;
-            double dNextMin = 0;
+            double dSecsToNextCycle = 0;
             double dLastTime = 0;
             // Cycle interval in seconds
-            double dDaysTillNextCycle = 0;
+            double dCycleIntervalSecs = 0;
 
             try
             {
@@ -292,36 +292,35 @@ namespace WelveNex
                 dLastTime = DateTime.Now.ToOADate();
                 while (m_SsdTimerEnabled)
                 {
-                    // Despite the name, this holds the interval in seconds. For example, a 5
-                    // minute interval gives 300.
-                    dDaysTillNextCycle = Convert.ToDouble(DataSvrDLLAppContent.m_fDataColIntervalInMins) * 60;
+                    // For example, a 5 minute interval gives 300.
+                    dCycleIntervalSecs = Convert.ToDouble(DataSvrDLLAppContent.m_fDataColIntervalInMins) * 60;
                     dTimeNow = DateTime.Now.ToOADate();
                     // This is the part of the OLE date after the whole number taken by
                     // Convert.ToInt32. Convert.ToInt32 rounds to the nearest integer rather than
                     // truncating, so the result depends on that rounding.
-                    double partialDaytemp = dTimeNow - Convert.ToDouble(Convert.ToInt32(dTimeNow));
+                    double partialDaytemp = dTimeNow - Convert.ToInt32(dTimeNow);
                     // Seconds into the day, less the configured offset. For example, 10:02:00 with
                     // offset 0 gives 36120.
-                    double partialDay = (partialDaytemp * 3600 * 24) - Convert.ToDouble(DataSvrDLLAppContent.m_SSOffset);
+                    double partialDay = (partialDaytemp * 3600 * 24) - DataSvrDLLAppContent.m_SSOffset;
                     // Seconds until the next interval boundary. For example, 36120 / 300 = 120.4,
                     // which floors to 120; then (120 + 1) * 300 - 36120 = 180 seconds to wait.
-                    dNextMin = ((Convert.ToInt32(Math.Floor(partialDay / dDaysTillNextCycle)) + 1) * dDaysTillNextCycle) - partialDay;
+                    dSecsToNextCycle = ((Convert.ToInt32(Math.Floor(partialDay / dCycleIntervalSecs)) + 1) * dCycleIntervalSecs) - partialDay;
 
                     // If more than one interval has passed since dLastTime, the cycle runs at once
                     // without waiting. dLastTime is then set back to the boundary just passed, so
                     // the next check measures from that boundary.
-                    if (dTimeNow > dLastTime + (dDaysTillNextCycle / 3600 / 24))
+                    if (dTimeNow > dLastTime + (dCycleIntervalSecs / 3600 / 24))
                     {
                         // This branch logs every late cycle, so a busy or stalled machine produces
                         // one log line per cycle.
                         MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, "SSDCycle: extended cycle", true);
                         // too many time ticks passed
-                        dLastTime = dTimeNow + ((dNextMin - dDaysTillNextCycle) / 3600 / 24);
+                        dLastTime = dTimeNow + ((dSecsToNextCycle - dCycleIntervalSecs) / 3600 / 24);
                     }
                     else
                     {
                         // rough wait, delta time within .5 second precision
-                        dLastTime = dTimeNow + (dNextMin / 3600 / 24);
+                        dLastTime = dTimeNow + (dSecsToNextCycle / 3600 / 24);
                         // Polls every 500 ms until the target time, so a cycle starts within about
                         // half a second after its boundary.
                         while (DateTime.Now.ToOADate() < dLastTime)
@@ -390,8 +389,7 @@ namespace WelveNex
                 AppContentBase.m_lstExplanationForSolutionSteadyState.Clear();
                 AppContentBase.m_lstExplanationForRampSteadyState.Clear();
 
-                DateTime datTimeCurrent = DateTime.Now;
-                curtime = Convert.ToDouble(datTimeCurrent.ToOADate());
+                curtime = DateTime.Now.ToOADate();
 
                 // Check for irregular intervals in SSC
                 if (!DataSvrDLLAppContent.m_IsFirstSsdCycle)
@@ -416,18 +414,18 @@ namespace WelveNex
                         }
                         else
                         {
-                            // iCntTooLow counts consecutive irregular cycles. A regular gap resets
+                            // iCntIrregular counts consecutive irregular cycles. A regular gap resets
                             // it to zero.
-                            iCntTooLow++;
+                            iCntIrregular++;
                             // On the sixth irregular cycle in a row, the collected data is flushed
                             // and timing restarts from now. The rest of this cycle is skipped, so
                             // nothing from that data is analysed.
-                            if (iCntTooLow > 5)
+                            if (iCntIrregular > 5)
                             {
                                 MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, string.Format(AOLLocalization.Properties.Resources.BADDeltaTimeInitializing,doubleTimeDifference.ToString())+ "\r\n", true);
                                 DataSvrDLLAppContent.m_IsFirstSsdCycle = false;
-                                DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle = Convert.ToDouble(curtime);
-                                iCntTooLow = 0;
+                                DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle = curtime;
+                                iCntIrregular = 0;
                                 sErr = DataSvrDLLAppContent.SSDFlush();
                                 if (sErr != "")
                                 {
@@ -444,14 +442,14 @@ namespace WelveNex
                         }
                     }
                     else
-                        iCntTooLow = 0;
+                        iCntIrregular = 0;
                 }
 
                 nErrInd = 20;
                 // These are updated only after the timing check passes, so the next gap is
                 // measured from this cycle.
                 DataSvrDLLAppContent.m_IsFirstSsdCycle = false;
-                DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle = Convert.ToDouble(curtime);
+                DataSvrDLLAppContent.m_TimeOfPreviousSSDCycle = curtime;
                 // Onlin data collection cycle (find iCycle and isCycle)
                 if (DataSvrDLLAppContent.m_iCycle == DataSvrDLLAppContent.m_nCycle)
                 {
@@ -477,7 +475,7 @@ namespace WelveNex
                 // The first argument 1 reads a signal; 2 is used below to write one. A read
                 // failure ends the cycle, and the signal name and any code are added to the
                 // message.
-                sErr = DataSvrDLLAppContent.ApoSigIO(1, "SigInitSS", ref fSigInitSS, out  iRetCode);
+                sErr = DataSvrDLLAppContent.ApoSigIO(AOLConstants.AOLSigReadIO, "SigInitSS", ref fSigInitSS, out  iRetCode);
                 if (sErr != "")
                 {
                     sErr += "\r\n" + String.Format(AOLLocalization.Properties.Resources.ERRORGettingSignal, "SigInitSS" + (iRetCode == 0 ? "" : ".  " + AOLLocalization.Properties.Resources.ErrorCode + " " + iRetCode.ToString()));
@@ -501,7 +499,7 @@ namespace WelveNex
                 
                 // Get the SS reporting flag
                 nErrInd = 50;
-                sErr = DataSvrDLLAppContent.ApoSigIO(1, "SigSSPrint", ref fSigWriteReport, out  iRetCode);
+                sErr = DataSvrDLLAppContent.ApoSigIO(AOLConstants.AOLSigReadIO, "SigSSPrint", ref fSigWriteReport, out  iRetCode);
                 if (sErr != "")
                 {
                     sErr = sErr + "\r\n" + string.Format(AOLLocalization.Properties.Resources.ERRORGettingSignal, "SigSSPrint" + (iRetCode == 0 ? "" : ".  " + AOLLocalization.Properties.Resources.ErrorCode + " " + iRetCode.ToString()));
@@ -510,14 +508,14 @@ namespace WelveNex
 
                 // Get the forcing SS flag
                 nErrInd = 70;
-                sErr = DataSvrDLLAppContent.ApoSigIO(1, "SigForceSS", ref fSigForceSteadyStateDetection, out  iRetCode);
+                sErr = DataSvrDLLAppContent.ApoSigIO(AOLConstants.AOLSigReadIO, "SigForceSS", ref fSigForceSteadyStateDetection, out  iRetCode);
                 if (sErr != "")
                 {
                     sErr = sErr + "\r\n" + string.Format(AOLLocalization.Properties.Resources.ERRORGettingSignal, "SigForceSS" + (iRetCode == 0 ? "" : ".  " + AOLLocalization.Properties.Resources.ErrorCode + " " + iRetCode.ToString()));
                     goto Cleanup;
                 }
                 
-                if (AppContentBase.m_MessageLevel >= 3)
+                if (AppContentBase.m_MessageLevel >= Enums.MessageLevel.Verbose)
                 {
                     MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, AOLLocalization.Properties.Resources.GettingCurrentData);
                 }
@@ -550,7 +548,7 @@ namespace WelveNex
                 AppContentBase.EvaluateAllFormula("0", AppContentBase.m_fnSSDLog);
 
                 nErrInd = 120;
-                if (AppContentBase.m_MessageLevel >= 3)
+                if (AppContentBase.m_MessageLevel >= Enums.MessageLevel.Verbose)
                 {
                     MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, AOLLocalization.Properties.Resources.CompleteGettingCurrentData);
                 }
@@ -722,7 +720,7 @@ namespace WelveNex
                     if (fSigForceSteadyStateDetection != 0)
                     {
                         fSigForceSteadyStateDetection = 0;
-                        sErr = DataSvrDLLAppContent.ApoSigIO(2, "SigForceSS", ref fSigForceSteadyStateDetection, out iRetCode);
+                        sErr = DataSvrDLLAppContent.ApoSigIO(AOLConstants.AOLSigWriteIO, "SigForceSS", ref fSigForceSteadyStateDetection, out iRetCode);
                         if (iRetCode != 0)
                         {
                             sErr = sErr + "\r\n" + String.Format(AOLLocalization.Properties.Resources.ERRORSettingSignal, "SigForceSS" + (iRetCode == 0 ? "" : ".  " + AOLLocalization.Properties.Resources.ErrorCode + " " + iRetCode.ToString()));
@@ -741,10 +739,9 @@ namespace WelveNex
                     nErrInd = 250;
                     // Do section computations and write to database
                     AppContentBase.CalcSectionSS();
-                    DateTime datTimeTemp = DateTime.Now;
                     // Marks when the last averages were computed. Only a cycle that gets past the
                     // output writes sets it.
-                    DataSvrDLLAppContent.m_SSDLastAvgTime = Convert.ToDouble(datTimeTemp.ToOADate());
+                    DataSvrDLLAppContent.m_SSDLastAvgTime = DateTime.Now.ToOADate();
 
                     // Save reporting file if needed
                     if (fSigWriteReport > 0)
@@ -856,18 +853,18 @@ namespace WelveNex
                         {
                             objTagCVTOut = AppContentBase.m_dicTIDTagCVTB[objTagCVT.AvgOutTID];
 
-                            // Data type 4 values are copied as text with their quality. A mismatch
+                            // String values are copied as text with their quality. A mismatch
                             // in only one of the two tags is logged and that tag is skipped.
                             // Numeric tags get the average and its quality.
-                            if ((objTagCVT.ValueDataType == 4)
-                                && (objTagCVTOut.ValueDataType == 4))
+                            if ((objTagCVT.ValueDataType == (short)TagDataType.PDString)
+                                && (objTagCVTOut.ValueDataType == (short)TagDataType.PDString))
                             {
                                 objTagCVTOut.ValQual = objTagCVT.ValQual;
                                 objTagCVTOut.CharVal = objTagCVT.CharVal;
                             }
                             else
-                                if ((objTagCVT.ValueDataType == 4)
-                                    || (objTagCVTOut.ValueDataType == 4))
+                                if ((objTagCVT.ValueDataType == (short)TagDataType.PDString)
+                                    || (objTagCVTOut.ValueDataType == (short)TagDataType.PDString))
                                 {
                                     tmpString = "Tag (" + objTagCVT.Name + ") and its average output tag (" + objTagCVTOut.Name + ") have different data types for their values.";
                                     MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, tmpString);
@@ -925,7 +922,7 @@ namespace WelveNex
                 nErrInd = 320;
                 // These write the final flags, each as 1 or 0, after any forced override has been
                 // applied.
-                sErr = DataSvrDLLAppContent.ApoSigIO(2, "SigSSDetect", ref AppContentBase.m_SteadyState, out iRetCode);
+                sErr = DataSvrDLLAppContent.ApoSigIO(AOLConstants.AOLSigWriteIO, "SigSSDetect", ref AppContentBase.m_SteadyState, out iRetCode);
                 if (sErr != "")
                 {
                     sErr = sErr + "\r\n" + string.Format(AOLLocalization.Properties.Resources.ERRORSettingSignal, "SigSSDetect" + (iRetCode == 0 ? "" : ".  " + AOLLocalization.Properties.Resources.ErrorCode + " " + iRetCode.ToString()));
@@ -933,7 +930,7 @@ namespace WelveNex
                 }
                 nErrInd = 340;
 
-                sErr = DataSvrDLLAppContent.ApoSigIO(2, "SigRmpSSDetect", ref AppContentBase.m_RampSS, out iRetCode);
+                sErr = DataSvrDLLAppContent.ApoSigIO(AOLConstants.AOLSigWriteIO, "SigRmpSSDetect", ref AppContentBase.m_RampSS, out iRetCode);
                 if (sErr != "")
                 {
                     sErr = sErr + "\r\n" + string.Format(AOLLocalization.Properties.Resources.ERRORSettingSignal, "SigRmpSSDetect" + (iRetCode == 0 ? "" : ".  " + AOLLocalization.Properties.Resources.ErrorCode + " " + iRetCode.ToString()));
@@ -951,7 +948,7 @@ namespace WelveNex
                 }
                 /* Check for Sig to return ASAP */
                 nErrInd = 360;
-                sErr = DataSvrDLLAppContent.ApoSigIO(1, "SigResolveSS", ref fSigResolveSS, out  iRetCode);
+                sErr = DataSvrDLLAppContent.ApoSigIO(AOLConstants.AOLSigReadIO, "SigResolveSS", ref fSigResolveSS, out  iRetCode);
                 if (sErr != "")
                 {
                     sErr = sErr+"\r\n"+AOLLocalization.Properties.Resources.ERRORGettingSignalSigResolveSS + (iRetCode == 0 ? "" : ".  " + AOLLocalization.Properties.Resources.ErrorCode + " " + iRetCode.ToString());
@@ -966,7 +963,7 @@ namespace WelveNex
                     MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, " APOSSD: " + AOLLocalization.Properties.Resources.ForcingPointResolution, true);
                     fSigResolveSS = 0;
                     nErrInd = 380;
-                    sErr = DataSvrDLLAppContent.ApoSigIO(2, "SigResolveSS", ref fSigResolveSS, out  iRetCode);
+                    sErr = DataSvrDLLAppContent.ApoSigIO(AOLConstants.AOLSigWriteIO, "SigResolveSS", ref fSigResolveSS, out  iRetCode);
                     if (sErr != "")
                     {
                         sErr = sErr + "\r\n" + string.Format(AOLLocalization.Properties.Resources.ERRORSettingSignal, "SigResolveSS" + (iRetCode == 0 ? "" : ".  " + AOLLocalization.Properties.Resources.ErrorCode + " " + iRetCode.ToString()));
@@ -983,8 +980,7 @@ namespace WelveNex
                     // m_ResolvingSSD is true only while the reload runs. A reload error is
                     // reported, but the cycle goes on with the counters below.
                     DataSvrDLLAppContent.m_ResolvingSSD = true;
-                    DateTime datTimeTemp = DateTime.Now;
-                    DataSvrDLLAppContent.m_SSDLastResolveStartTime = Convert.ToDouble(datTimeTemp.ToOADate());
+                    DataSvrDLLAppContent.m_SSDLastResolveStartTime = DateTime.Now.ToOADate();
 
                     nErrInd = 400;
 

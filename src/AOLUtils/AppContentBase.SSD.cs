@@ -24,7 +24,7 @@ namespace AOLUtils
         private static readonly DataTable m_dtFormula = new DataTable();
         private static readonly Regex m_rxFormulaTag = new Regex(@"\[([^\]]+)\]");
 
-        public static void ReinitializeTrendIDAndCound()
+        public static void ReinitializeTrendIDAndCount()
         {
             m_CurrentTrendID = -1;
             m_CurrentTrendCount = 0;

@@ -121,7 +121,7 @@ namespace AOLUtils
 
         public void Initialize()
         {
-            ReinitializeTrendIDAndCound();
+            ReinitializeTrendIDAndCount();
             m_SteadyState = 0;
             m_RampSS = 0;
         }

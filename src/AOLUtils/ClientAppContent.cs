@@ -57,7 +57,7 @@ namespace AOLUtils
         /// from the SSD runtime copy. Only then is the SSD "next" locker taken; the caller removes
         /// it after writing the engine's "next" files.
         /// </summary>
-        public static string WaitForLokcerFileToDisappear(string sEngineLocker, string sSSDLocker, out bool bCfgDBChanged)
+        public static string WaitForLockerFileToDisappear(string sEngineLocker, string sSSDLocker, out bool bCfgDBChanged)
         {
             string sRet = "";
             bCfgDBChanged = false;
@@ -198,7 +198,7 @@ namespace AOLUtils
                 if (arrPreScanCC[CCModelWiseSignals])
                 {
                     // The signals a model knows come from the ModelRT constructor.
-                    Dictionary<string, AOLSignal> dicModelSignals = new ModelRT().m_dicSigNameUAOLSingal;
+                    Dictionary<string, AOLSignal> dicModelSignals = new ModelRT().m_dicSigNameUAOLSignal;
                     foreach (DataRow dr in dtSigTIDMIDs.Rows)
                     {
                         string sSigName = dr["SigName"].ToString();

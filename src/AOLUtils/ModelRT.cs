@@ -7,7 +7,7 @@ namespace AOLUtils
     {
         public string Name;
         public int MID;
-        public Dictionary<string, AOLSignal> m_dicSigNameUAOLSingal;
+        public Dictionary<string, AOLSignal> m_dicSigNameUAOLSignal;
         public bool RunModelInRTOMode;
         public APlusRunType APRunType;
         public bool IsAPlusModel { get; set; }
@@ -17,12 +17,12 @@ namespace AOLUtils
         // until LoadSigTIDMIDs assigns one.
         public ModelRT()
         {
-            m_dicSigNameUAOLSingal = new Dictionary<string, AOLSignal>();
+            m_dicSigNameUAOLSignal = new Dictionary<string, AOLSignal>();
             foreach (KeyValuePair<string, Tuple<string, float, string, bool>> kv in AOLSignal.m_dicSigNameUDef)
             {
                 if (kv.Value.Item4)
                 {
-                    m_dicSigNameUAOLSingal.Add(kv.Key, new AOLSignal(kv.Value.Item1));
+                    m_dicSigNameUAOLSignal.Add(kv.Key, new AOLSignal(kv.Value.Item1));
                 }
             }
         }

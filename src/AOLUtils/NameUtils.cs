@@ -11,17 +11,17 @@ namespace AOLUtils
             return "V" + sVID + ":";
         }
 
-        // Strips the prefix from sName and gives its VID in sUserID ("" when sName has no prefix).
-        public static string RemoveVarPrefix(ref string sName, ref string sUserID)
+        // Strips the prefix from sName and gives its VID in sVID ("" when sName has no prefix).
+        public static string RemoveVarPrefix(ref string sName, ref string sVID)
         {
             string sMsg = "";
             try
             {
-                sUserID = "";
+                sVID = "";
                 Match xMatch = Regex.Match(sName ?? "", @"^V(\d+):(.*)$", RegexOptions.Singleline);
                 if (xMatch.Success)
                 {
-                    sUserID = xMatch.Groups[1].Value;
+                    sVID = xMatch.Groups[1].Value;
                     sName = xMatch.Groups[2].Value;
                 }
             }

@@ -22,7 +22,7 @@ namespace DataSvrDLL.Tests
                 Assert.Equal(0, AppContentBase.m_DisableCimio);
                 Assert.False(AppContentBase.m_dicSectionIDSection[1].Excluded);
                 Assert.True(AppContentBase.m_dicSectionIDSection[2].Excluded);
-                Assert.Equal(505, DataSvrDLLAppContent.m_dicMIDModelRT[1].m_dicSigNameUAOLSingal["SIGOPTDATE"].TID);
+                Assert.Equal(505, DataSvrDLLAppContent.m_dicMIDModelRT[1].m_dicSigNameUAOLSignal["SIGOPTDATE"].TID);
 
                 Assert.Equal(38, AppContentBase.m_dicTIDTagCVTB.Count);
                 Assert.Equal(AppContentBase.m_lstTagCVTBTID, AppContentBase.m_lstTIDOfTagInSsd);

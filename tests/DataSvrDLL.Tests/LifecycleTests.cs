@@ -283,7 +283,7 @@ namespace DataSvrDLL.Tests
             Thread xEngine = new Thread(() => { Thread.Sleep(300); File.Delete(sEngineLocker); });
             DateTime dtStart = DateTime.Now;
             xEngine.Start();
-            Assert.Equal("", ClientAppContent.WaitForLokcerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
+            Assert.Equal("", ClientAppContent.WaitForLockerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
             Assert.True((DateTime.Now - dtStart).TotalMilliseconds >= 250);
             Assert.True(bChanged);
             Assert.True(File.Exists(sSSDLocker));
@@ -291,25 +291,25 @@ namespace DataSvrDLL.Tests
 
             // The engine's current configuration is the same and nothing is pending.
             File.Copy(m_Project.RuntimeDB, InTop(FileNames.EngRTConfigDataFileName));
-            Assert.Equal("", ClientAppContent.WaitForLokcerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
+            Assert.Equal("", ClientAppContent.WaitForLockerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
             Assert.False(bChanged);
             Assert.False(File.Exists(sSSDLocker));
 
             // An older configuration is pending: it would replace the current one.
             File.WriteAllText(sNext, "older");
-            Assert.Equal("", ClientAppContent.WaitForLokcerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
+            Assert.Equal("", ClientAppContent.WaitForLockerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
             Assert.True(bChanged);
             File.Delete(sSSDLocker);
 
             File.Copy(m_Project.RuntimeDB, sNext, true);
             File.WriteAllText(InTop(FileNames.EngRTConfigDataFileName), "older");
-            Assert.Equal("", ClientAppContent.WaitForLokcerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
+            Assert.Equal("", ClientAppContent.WaitForLockerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
             Assert.False(bChanged);
 
             // A locker that stays ends the wait with an error.
             ClientAppContent.m_LockerWaitMilliseconds = 200;
             File.WriteAllText(sEngineLocker, "");
-            Assert.NotEqual("", ClientAppContent.WaitForLokcerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
+            Assert.NotEqual("", ClientAppContent.WaitForLockerFileToDisappear(sEngineLocker, sSSDLocker, out bChanged));
             Assert.False(File.Exists(sSSDLocker));
         }
     }

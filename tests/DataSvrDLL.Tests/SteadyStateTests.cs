@@ -147,7 +147,7 @@ namespace DataSvrDLL.Tests
             AppContentBase.m_dicTIDTagCVTB.Clear();
             AppContentBase.m_lstSSDTagTID.Clear();
             AppContentBase.m_lstAvgTagTID.Clear();
-            AppContentBase.ReinitializeTrendIDAndCound();
+            AppContentBase.ReinitializeTrendIDAndCount();
             AppContentBase.ClearNonSsCols();
         }
 
@@ -252,7 +252,7 @@ namespace DataSvrDLL.Tests
             Assert.False(xMain.OptSS || xMain.RampSS || xAside.OptSS);
 
             int iNeh, iNeavg, iNehor, iNehtd, iNehsd;
-            DataSvrDLLAppContent.GetExlcudedOunt(out iNeh, out iNeavg, out iNehor, out iNehtd, out iNehsd);
+            DataSvrDLLAppContent.GetExcludedCount(out iNeh, out iNeavg, out iNehor, out iNehtd, out iNehsd);
             Assert.Equal(new[] { 1, 0, 0, 0, 1 }, new[] { iNeh, iNeavg, iNehor, iNehtd, iNehsd });
 
             AppContentBase.m_SSMaxBadTags = 2;
