@@ -24,7 +24,7 @@ namespace WelveNex
         {
             string functionReturnValue = "";
 
-            string sFullName;
+            string sClientFolderName;
             string fileNameToDelete = "";
             string folderNameToDelete = "";
             // Starts as true so that every exit before the final delete of the temporary data file
@@ -51,8 +51,8 @@ namespace WelveNex
 
                 // The folder name carries a time suffix, so each run uses its own client folder.
                 // The same name is passed to the consistency check and removed during cleanup.
-                sFullName = "ClientFolder" + AOLTime.TimeAsFileFolderNameSuffix();
-                folderNameToDelete = Path.Combine(m_AOLSysWorkDirTop, sFullName);
+                sClientFolderName = "ClientFolder" + AOLTime.TimeAsFileFolderNameSuffix();
+                folderNameToDelete = Path.Combine(m_AOLSysWorkDirTop, sClientFolderName);
                 fileNameToDelete = Path.Combine(ProjectTopDir, FileNames.TempConfigDataFileName);
                 var logFileNameToDelete = Path.Combine(ProjectTopDir, FileNames.TempConfigLogFileName);
 
@@ -112,7 +112,7 @@ namespace WelveNex
                 // The check adds its messages to listRes and returns one error count per category
                 // in nErrors. A non-empty return value means the check itself could not run. That
                 // is a separate outcome from the check finding issues.
-                functionReturnValue = ((DataSvrDLLAppContent)m_DataSvrDLLAppContent).ConfigDBConsistencyCheck(ProjectName, cnn, m_PwOnServer, sFullName, ref listRes, arrPreScanCC, bCfgClientFolderChanged,out nErrors);
+                functionReturnValue = m_DataSvrDLLAppContent.ConfigDBConsistencyCheck(ProjectName, cnn, m_PwOnServer, sClientFolderName, ref listRes, arrPreScanCC, bCfgClientFolderChanged,out nErrors);
                 if (functionReturnValue != "")
                 {
                     goto errLabel;
@@ -360,31 +360,31 @@ namespace WelveNex
         /// </summary>
         public static string GetSsTypeStr(short iSSType)
         {
-            string GetSsTypeStr = "";
+            string sRes = "";
 
             switch (iSSType)
             {
                 case 2:
-                    GetSsTypeStr = "Ramp";
+                    sRes = "Ramp";
                     break;
 
                 case 1:
-                    GetSsTypeStr = "Optm";
+                    sRes = "Optm";
                     break;
 
                 case 0:
-                    GetSsTypeStr = "Both";
+                    sRes = "Both";
                     break;
 
                 case 3:
-                    GetSsTypeStr = "None";
+                    sRes = "None";
                     break;
 
                 default:
-                    GetSsTypeStr = " ";
+                    sRes = " ";
                     break;
             }
-            return GetSsTypeStr;
+            return sRes;
         }
 
         /// <summary>
@@ -654,7 +654,6 @@ namespace WelveNex
             var os = new string[7];
             int ir = 0;
             TagCVTB oTagCVTB = null;
-            string sTID = null;
             string functionReturnValue = "";
 
             try
@@ -672,9 +671,8 @@ namespace WelveNex
                 sa[0] = string.Join("\t", os);
 
                 ir = 1;
-                foreach(string theTID in m_lstHNonSSTagTID )
+                foreach (string sTID in m_lstHNonSSTagTID)
                 {
-                    sTID = theTID;
                     oTagCVTB = m_dicTIDTagCVTB[sTID];
                     os[0] = oTagCVTB.Name;
                     os[1] = Convert.ToString(oTagCVTB.SSType);
@@ -720,7 +718,6 @@ namespace WelveNex
             var os = new string[7];
             int ir = 0;
             TagCVTB oTagCVTB = null;
-            string sTID = null;
             string functionReturnValue = "";
             sRes = "";
             try
@@ -736,9 +733,8 @@ namespace WelveNex
                 sa[0] = string.Join("\t", os);
 
                 ir = 1;
-                foreach (string theTID in m_lstTNonSSTagTID)
+                foreach (string sTID in m_lstTNonSSTagTID)
                 {
-                    sTID = theTID;
                     oTagCVTB = m_dicTIDTagCVTB[sTID];
                     os[0] = oTagCVTB.Name;
                     os[1] = Convert.ToString(oTagCVTB.SSType);
@@ -783,7 +779,6 @@ namespace WelveNex
             var os = new string[8];
             int ir = 0;
             TagCVTB oTagCVTB = null;
-            string sTID = null;
             string functionReturnValue = "";
             sRes = "";
 
@@ -801,9 +796,8 @@ namespace WelveNex
                 sa[0] = string.Join("\t", os);
 
                 ir = 1;
-                foreach (string theTID in m_lstSNonSSTagTID)
+                foreach (string sTID in m_lstSNonSSTagTID)
                 {
-                    sTID = theTID;
                     oTagCVTB = m_dicTIDTagCVTB[sTID];
                     os[0] = oTagCVTB.Name;
                     os[1] = Convert.ToString(oTagCVTB.SSType);
@@ -852,7 +846,6 @@ namespace WelveNex
             var os = new string[12];
             int ir = 0;
             TagCVTB oTagCVTB = null;
-            string sTID = null;
             sRes = "";
             try
             {
@@ -872,9 +865,8 @@ namespace WelveNex
                 sa[0] = string.Join("\t", os);
 
                 ir = 1;
-                foreach (string theTID in m_lstSSDTagTID)
+                foreach (string sTID in m_lstSSDTagTID)
                 {
-                    sTID = theTID;
                     oTagCVTB = m_dicTIDTagCVTB[sTID];
                     os[0] = oTagCVTB.Name;
                     os[1] = Convert.ToString(oTagCVTB.SSDev);

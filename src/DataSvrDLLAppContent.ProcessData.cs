@@ -25,7 +25,7 @@ namespace WelveNex
             TagCVTB tagCVTB = null;
             int iUsedStartPoint;
             string sSrc;
-            Dictionary<string, List<string>> dicSrcUTagNameList = new Dictionary<string, List<string>>();
+            Dictionary<string, List<string>> dicSrcUTIDList = new Dictionary<string, List<string>>();
             ProcessDataHelperBase pdHelper;
             List<Tuple<string, string>> lstTagNameUDataSource = new List<Tuple<string, string>>();
             try
@@ -57,7 +57,7 @@ namespace WelveNex
                     // The window length is the longer of the averaging period and the steady-state
                     // span, converted by GetWinLen to a point count, plus one. It is capped at the
                     // buffer size. A tag already holding that many trend values needs no history.
-                    iUsedStartPoint = Math.Max((int)tagCVTB.AveragePeriod, tagCVTB.SSTimeSpan);
+                    iUsedStartPoint = Math.Max(tagCVTB.AveragePeriod, tagCVTB.SSTimeSpan);
                     iUsedStartPoint = AppContentBase.GetWinLen(iUsedStartPoint);
                     iUsedStartPoint = iUsedStartPoint + 1;
                     if (iUsedStartPoint > AppContentBase.m_NumDataPoints)
@@ -86,12 +86,12 @@ namespace WelveNex
                     tagCVTB.m_AdditionalPointsNeeded = Math.Min(tagCVTB.m_AdditionalPointsNeeded, AppContentBase.m_NumDataPoints - tagCVTB.m_TrendValueCount);
                     // Tags are grouped by upper-cased data source, so each source is looked up and
                     // connected to once.
-                    if (dicSrcUTagNameList.ContainsKey(sSrc) == false)
-                        dicSrcUTagNameList.Add(sSrc, new List<string>());
-                    dicSrcUTagNameList[sSrc].Add(sTID);
+                    if (dicSrcUTIDList.ContainsKey(sSrc) == false)
+                        dicSrcUTIDList.Add(sSrc, new List<string>());
+                    dicSrcUTIDList[sSrc].Add(sTID);
                 }
 
-                if (dicSrcUTagNameList.Count == 0)
+                if (dicSrcUTIDList.Count == 0)
                     goto ExitRoutine;
 
                 List<Tuple<string, string, List<HistorianValueQuality>>> lstHistoryValuesForMultiTags = new List<Tuple<string, string, List<HistorianValueQuality>>>();
@@ -101,7 +101,7 @@ namespace WelveNex
 
                 // Read history data
                 bool bLiveDataJustFetched;
-                foreach (KeyValuePair<string, List<string>> kv in dicSrcUTagNameList)
+                foreach (KeyValuePair<string, List<string>> kv in dicSrcUTIDList)
                 {
                     sSrc = kv.Key;
                     rt = PDUtils.GetProcessDataHelper(sSrc, out pdHelper);
@@ -133,9 +133,9 @@ namespace WelveNex
                         rt = "";
                         continue;
                     }
-                    foreach (string t in kv.Value)
+                    foreach (string sTID in kv.Value)
                     {
-                        tagCVTB = AppContentBase.m_dicTIDTagCVTB[t];
+                        tagCVTB = AppContentBase.m_dicTIDTagCVTB[sTID];
                         // Each tag is queried on its own with its own time window. The shared
                         // lists are cleared first so that results from the previous tag do not
                         // remain.
@@ -237,8 +237,8 @@ namespace WelveNex
                         int iUsedEndPoint;
                         int iExpectedPoint;
                         DateTime dtExpectedTime;
-                        float iPrevVal;
-                        float iCurVal;
+                        float fPrevVal;
+                        float fCurVal;
                         short iPrevQuality;
                         short iCurQuality;
                         short iUsedQuality;
@@ -262,22 +262,22 @@ namespace WelveNex
                         // Steps back m_AdditionalPointsNeeded - 1 slots from the end slot,
                         // wrapping past zero, to find the first slot to fill. dtExpectedTime is
                         // that slot's timestamp.
-                        int iLifeWinLen = tagCVTB.m_AdditionalPointsNeeded - 1;
-                        dtExpectedTime = tagCVTB.m_EndTime.AddMinutes(-iLifeWinLen * AppContentBase.m_SSColFreq);
-                        if (iUsedEndPoint >= iLifeWinLen)
+                        int iStepsBack = tagCVTB.m_AdditionalPointsNeeded - 1;
+                        dtExpectedTime = tagCVTB.m_EndTime.AddMinutes(-iStepsBack * AppContentBase.m_SSColFreq);
+                        if (iUsedEndPoint >= iStepsBack)
                         {
-                            iUsedStartPoint = iUsedEndPoint - iLifeWinLen;
+                            iUsedStartPoint = iUsedEndPoint - iStepsBack;
                         }
                         else
                         {
-                            iUsedStartPoint = AppContentBase.m_NumDataPoints + iUsedEndPoint - iLifeWinLen;
+                            iUsedStartPoint = AppContentBase.m_NumDataPoints + iUsedEndPoint - iStepsBack;
                         }
-                        // 1e+35 is the starting previous value, so gaps before any real sample
+                        // RMiss is the starting previous value, so gaps before any real sample
                         // take this value. Missing values are routed to CheckForFrozenValues
                         // instead of being written.
-                        iPrevVal = 1e+35f;
+                        fPrevVal = NumericalUtils.RMiss;
                         iPrevQuality = 1;
-                        var iNumInterval = AppContentBase.m_SSColFreq;
+                        var fIntervalMins = AppContentBase.m_SSColFreq;
                         // Walks the historian samples in time order, filling trend slots one
                         // sampling interval apart, from dtExpectedTime onward. A sample later than
                         // the expected time fills each skipped slot with the previous sample's
@@ -295,17 +295,17 @@ namespace WelveNex
                                 {
                                     if (lstDt[i] == dtExpectedTime)
                                     {
-                                        iCurVal = lstVal[i];
+                                        fCurVal = lstVal[i];
                                         iUsedQuality = iCurQuality;
                                     }
                                     else
                                     {
-                                        iCurVal = iPrevVal;
+                                        fCurVal = fPrevVal;
                                         iUsedQuality = iPrevQuality;
                                     }
                                     // A missing value is not stored. The slot is instead checked
                                     // for frozen values.
-                                    if (NumericalUtils.EqualsToRMiss(iCurVal))
+                                    if (NumericalUtils.EqualsToRMiss(fCurVal))
                                     {
                                         rt = tagCVTB.CheckForFrozenValues(iUsedStartPoint); // Should check for FROZEN instead of setting the quality as FROZEN 
                                         if (rt != "")
@@ -318,7 +318,7 @@ namespace WelveNex
                                     }
                                     else
                                     {
-                                        rt = tagCVTB.SetHistoricalTrendValueAndQuality(iUsedStartPoint, iCurVal, iUsedQuality);
+                                        rt = tagCVTB.SetHistoricalTrendValueAndQuality(iUsedStartPoint, fCurVal, iUsedQuality);
                                         if (rt != "")
                                         {
                                             MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, rt);
@@ -330,11 +330,11 @@ namespace WelveNex
                                     iUsedStartPoint += 1;
                                     if (iUsedStartPoint >= AppContentBase.m_NumDataPoints)
                                         iUsedStartPoint = 0;
-                                    dtExpectedTime = dtExpectedTime.AddMinutes(iNumInterval);
+                                    dtExpectedTime = dtExpectedTime.AddMinutes(fIntervalMins);
                                 }
                             }
                             iPrevQuality = iCurQuality;
-                            iPrevVal = lstVal[i];
+                            fPrevVal = lstVal[i];
                         }
                         // After the loop, if the index has landed exactly on the end slot, that
                         // final slot takes the last sample's value and quality.
@@ -342,7 +342,7 @@ namespace WelveNex
                         {
                             if (iUsedStartPoint == iUsedEndPoint)
                             {
-                                if (NumericalUtils.EqualsToRMiss(iPrevVal))
+                                if (NumericalUtils.EqualsToRMiss(fPrevVal))
                                 {
                                     rt = tagCVTB.CheckForFrozenValues(iUsedStartPoint); // Should check for FROZEN instead of setting the quality as FROZEN 
                                     if (rt != "")
@@ -355,7 +355,7 @@ namespace WelveNex
                                 }
                                 else
                                 {
-                                    rt = tagCVTB.SetHistoricalTrendValueAndQuality(iUsedStartPoint, iPrevVal, iPrevQuality);
+                                    rt = tagCVTB.SetHistoricalTrendValueAndQuality(iUsedStartPoint, fPrevVal, iPrevQuality);
                                     if (rt != "")
                                     {
                                         MessageUtils.LogMessageToSSDLog(AppContentBase.m_fnSSDLog, rt);
@@ -569,7 +569,7 @@ namespace WelveNex
                         }
                         // Output TIDs at or below TIDBuffer are not real tags and are skipped.
                         // Real ones must exist in m_dicTIDTagInSsd, or the lookup throws.
-                        if (tagIn.SSTimeSpan > 0 && tagIn.SSOutTID > (long)ClientAppContent.TIDBuffer)
+                        if (tagIn.SSTimeSpan > 0 && tagIn.SSOutTID > ClientAppContent.TIDBuffer)
                         {
                             tagOut = AppContentBase.m_dicTIDTagInSsd[tagIn.SSOutTID.ToString()];
                             if (tagOut.ReadyToBackup == false)
@@ -587,7 +587,7 @@ namespace WelveNex
                                     goto ExitRoutine;
                             }
                         }
-                        if (tagIn.AveragePeriod > 0 && tagIn.AvgOutTID > (long)ClientAppContent.TIDBuffer)
+                        if (tagIn.AveragePeriod > 0 && tagIn.AvgOutTID > ClientAppContent.TIDBuffer)
                         {
                             tagOut = AppContentBase.m_dicTIDTagInSsd[tagIn.AvgOutTID.ToString()];
                             if (tagOut.ReadyToBackup == false)
@@ -859,11 +859,8 @@ namespace WelveNex
                         rt = string.Format(Resources.CannotConnectToDataSource, sUsedDataSrc) + AppContentBase.vbCrLf + rt;
                         goto ExitRoutine;
                     }
-                    var thisTagPDIO = new List<TagPDIO>();
-                    var lstCPUUPValue = new List<Tuple<float, string>>();
+                    var lstTagPDIOToWrite = new List<TagPDIO>();
                     TagCVTB thisTag;
-                    thisTagPDIO.Clear();
-                    lstCPUUPValue.Clear();
                     foreach (KeyValuePair<string, TagPDIO> kvTagPDIO in dicUsedTagNameUTagPDIO)
                     {
                         if (kvTagPDIO.Value.WriteOut == false)
@@ -875,11 +872,11 @@ namespace WelveNex
                             continue;
                         kvTagPDIO.Value.Value = thisTag.Value;
                         kvTagPDIO.Value.CharVal = thisTag.CharVal;
-                        thisTagPDIO.Add(kvTagPDIO.Value);
+                        lstTagPDIOToWrite.Add(kvTagPDIO.Value);
                     }
-                    if (thisTagPDIO.Count > 0)
+                    if (lstTagPDIOToWrite.Count > 0)
                     {
-                        rt = pdHelper.WriteCurrentValues(sUsedDataSrc, thisTagPDIO);
+                        rt = pdHelper.WriteCurrentValues(sUsedDataSrc, lstTagPDIOToWrite);
                         if (rt != "")
                             goto ExitRoutine;
                     }

@@ -26,11 +26,10 @@ namespace WelveNex
             string[] arrCells = new string[ 7 ];
             string sCurrentVal;
             int WinLen;
-            string sFlag = null;
+            string sCurrentAvg = null;
             short NBadAvg=0;
             TagCVTB TagCVTB_clsCurrent;
-            string sTid;
-            string sOutTrend;
+            string sFlag;
 
             NBadAvg = 0;
             sRes = "";
@@ -50,10 +49,9 @@ namespace WelveNex
                 // the Join, so no value from the previous tag leaks into the next row.
                 foreach (string CurrTID in m_lstAvgTagTID)
                 {
-                    sTid = CurrTID;
                     // A TID missing from m_dicTIDTagCVTB throws here. The catch then returns the
                     // message and leaves sRes empty.
-                    TagCVTB_clsCurrent = m_dicTIDTagCVTB[sTid];
+                    TagCVTB_clsCurrent = m_dicTIDTagCVTB[CurrTID];
                     // should have an average?
                     if (TagCVTB_clsCurrent.ShouldHaveAverage)
                     {
@@ -64,7 +62,7 @@ namespace WelveNex
                         {
                             // Within that case, the row is added only if the average is bad, the
                             // value is bad, or more trend values were bad than allowed.
-                            if (TagCVTB_clsCurrent.AvgQual != 0 ||
+                            if (TagCVTB_clsCurrent.AvgQual != (short)DataQuality.Good ||
                                   QualUtils.GoodQual(TagCVTB_clsCurrent.ValQual) != 1 ||
                                    TagCVTB_clsCurrent.NAvgBadTrendVals > m_SSMaxBadValues)
                             {
@@ -81,27 +79,27 @@ namespace WelveNex
                                      sCurrentVal = Convert.ToString(TagCVTB_clsCurrent.Value);
                                     }
                                 sCurrentVal = sCurrentVal.Trim();
-                                if (TagCVTB_clsCurrent.AvgQual != 0)
+                                if (TagCVTB_clsCurrent.AvgQual != (short)DataQuality.Good)
                                     {
-                                sFlag = Resources.Bad;
+                                sCurrentAvg = Resources.Bad;
                                     }
                                     else
                                     { 
-                                        sFlag = Convert.ToString(TagCVTB_clsCurrent.Average);
+                                        sCurrentAvg = Convert.ToString(TagCVTB_clsCurrent.Average);
                                     }
-                                sFlag = sFlag.Trim();
+                                sCurrentAvg = sCurrentAvg.Trim();
                                 // "*" marks a tag whose bad trend values exceed m_SSMaxBadValues.
                                 // A blank keeps the column width.
                                 if (TagCVTB_clsCurrent.NAvgBadTrendVals > m_SSMaxBadValues)
                                     {
-                                        sOutTrend = "*";
+                                        sFlag = "*";
                                     }
                                     else
                                     {
-                                        sOutTrend = " ";
+                                        sFlag = " ";
                                     }
-                                arrCells[2] = sOutTrend;
-                                arrCells[3] = sFlag;
+                                arrCells[2] = sFlag;
+                                arrCells[3] = sCurrentAvg;
                                 arrCells[4] = sCurrentVal;
                                 arrCells[5] = TagCVTB_clsCurrent.Description;
                                 if (TagCVTB_clsCurrent.Excluded)

@@ -73,9 +73,9 @@ namespace WelveNex
                 if (m_SSResFreq < m_SSColFreq)
                 {
                     m_SSResFreq = m_SSColFreq;
-                    string sSSResFreq = Resources.MaximumAmountOfTimeInMinutesRequiredForAConfigurationChangeToBeAbsorbedByDataServerMustBeBBB;
-                    MessageUtils.LogMessageToSSDLog(m_fnSSDLog, sSSResFreq, true);
-                    MessageUtils.EnqueueMessage(sSSResFreq, true);
+                    string sResFreqMsg = Resources.MaximumAmountOfTimeInMinutesRequiredForAConfigurationChangeToBeAbsorbedByDataServerMustBeBBB;
+                    MessageUtils.LogMessageToSSDLog(m_fnSSDLog, sResFreqMsg, true);
+                    MessageUtils.EnqueueMessage(sResFreqMsg, true);
                 }
                 m_SSMaxBadValues = (short)drSS["SSMaxBADVALues"];
                 m_SSMaxBadTags = (short)drSS["SSMaxBadTags"];
@@ -121,7 +121,7 @@ namespace WelveNex
                 m_DebugPrintLevel = (short)drSS["DebugPrintLevel"];
 
                 // The boolean column is stored as 1 or 0 in m_TreatSuspectedAsGood.
-                bool bWritebackSuppressed = (bool)(drSS["TreatSuspectedAsGood"]);
+                bool bTreatSuspectedAsGood = (bool)(drSS["TreatSuspectedAsGood"]);
 
                 int iTaskCheckInterval = (int)drSS["TaskCheckInterval"];
                 // The task check interval is floored at 10. For example, a stored 3 becomes 10,
@@ -129,7 +129,7 @@ namespace WelveNex
                 iTaskCheckInterval = Math.Max(10, iTaskCheckInterval);
                 m_EngineCycleInterval_B = iTaskCheckInterval;
 
-                if (bWritebackSuppressed == true)
+                if (bTreatSuspectedAsGood == true)
                 {
                     m_TreatSuspectedAsGood = 1;
                 }
@@ -506,7 +506,7 @@ namespace WelveNex
                                     Monitor.Enter(Lstio.monitorSyncObject);
                                     try
                                     {
-                                        Lstio.apo_lstwfl(iTID, (int)iOffline);
+                                        Lstio.apo_lstwfl(iTID, iOffline);
                                     }
                                     finally
                                     {
@@ -590,7 +590,7 @@ namespace WelveNex
                         Monitor.Enter(Lstio.monitorSyncObject);
                         try
                         {
-                            Lstio.apo_lstwfl(iTID, (int)iOnline);
+                            Lstio.apo_lstwfl(iTID, iOnline);
                         }
                         finally
                         {

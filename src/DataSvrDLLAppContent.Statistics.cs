@@ -134,12 +134,12 @@ namespace WelveNex
       lock (m_SigDicLockObj)
       {
         String strTemp = "";
-        int iCurMonDayNum, iLastMonDayNum, iCurFiveMinuteNum;
-        double dInterval, dFiveMinute;
+        int iCurMonMinutes, iLastMonMinutes, iMinutesIn24Hours;
+        double dNow, dMinutesPerDay;
         DateTime dtNow;
-        float fTotalSSPercentage, fPercentageCurMon, fPercentageLastMon;
+        float fPercentageLast24, fPercentageCurMon, fPercentageLastMon;
         int iCyclesPassed;
-        int iTotalCycles, iLastMonthCount, iCurrentMonthCount, iCurrentMonthSSCount, iCutOff;
+        int iSSCount, iEntriesWalked, iLastMonthCount, iLastMonthSSCount, iCutOff;
         Stream streamWrite = null;
         byte byValue;
 
@@ -162,9 +162,9 @@ namespace WelveNex
             return;
           }
 
-          // This is time since first Sep 30 1899 (number of days w/ decimals representing percent of day)
+          // This is time since Dec 30 1899 (number of days w/ decimals representing percent of day)
           dtNow = System.DateTime.Now;
-          dInterval = dtNow.ToOADate();
+          dNow = dtNow.ToOADate();
 
           if (!m_StatisticsInitialized)
           {
@@ -185,7 +185,7 @@ namespace WelveNex
             m_StatisticsInitialized = true;
 
             // Minutes passed since the last call are recorded as not steady state
-            iCyclesPassed = (int)((dInterval - m_SSDStatistics.TimeOfLastUpdateStatisticsCall) * 24.0 * 60.0);
+            iCyclesPassed = (int)((dNow - m_SSDStatistics.TimeOfLastUpdateStatisticsCall) * 24.0 * 60.0);
             // 89280 is 62 × 1440, so the ring holds one entry per minute for 62 days. A gap of at
             // least that long would overwrite every slot, so the ring is cleared instead of
             // stepping through it.
@@ -198,7 +198,7 @@ namespace WelveNex
             {
               // Each minute missed while the service was down is stored as 0 (not steady). If
               // AdvancePointer or SetValue returns an error, the method returns early and leaves
-              // that text in strTemp so the finally block logs it. Line 361 is then skipped.
+              // that text in strTemp so the finally block logs it, and the call time is not updated.
               for (int iCycle = 0; iCycle < iCyclesPassed; iCycle++)
               {
                 strTemp = m_SSDStatistics.AdvancePointer();
@@ -215,7 +215,7 @@ namespace WelveNex
             iCutOff = (int)m_SSCalcFreq;
             // Records at most m_SSCalcFreq minutes per call and at least one. A second call within
             // the same minute still advances the ring by one entry.
-            iCyclesPassed = Math.Min((int)((dInterval - m_SSDStatistics.TimeOfLastUpdateStatisticsCall) * 24.0 * 60.0), iCutOff);
+            iCyclesPassed = Math.Min((int)((dNow - m_SSDStatistics.TimeOfLastUpdateStatisticsCall) * 24.0 * 60.0), iCutOff);
             if (iCyclesPassed <= 0)
             {
               iCyclesPassed = 1;
@@ -234,28 +234,28 @@ namespace WelveNex
               if (strTemp != "") return;
             }
 
-            m_SSDStatistics.TimeOfLastUpdateStatisticsCall = dInterval;
+            m_SSDStatistics.TimeOfLastUpdateStatisticsCall = dNow;
           }
 
           // Number of minutes in the last 24 hours, and the minutes passed since the start of the current month and of the last month
-          iCurFiveMinuteNum = 1440;
+          iMinutesIn24Hours = 1440;
           // Converts OADate days to minutes. For example, 2.5 days after the month start gives
           // 3600 minutes.
-          dFiveMinute = 1440.0 / (double)1;
+          dMinutesPerDay = 1440.0;
 
-          iCurMonDayNum = (int)((dInterval - AOLTime.MonthStart(dInterval)) * dFiveMinute);
-          iLastMonDayNum = (int)((dInterval - AOLTime.LastMonthStart(dInterval)) * dFiveMinute);
+          iCurMonMinutes = (int)((dNow - AOLTime.MonthStart(dNow)) * dMinutesPerDay);
+          iLastMonMinutes = (int)((dNow - AOLTime.LastMonthStart(dNow)) * dMinutesPerDay);
 
           int j;
 
-          fTotalSSPercentage = 0;
+          fPercentageLast24 = 0;
           fPercentageCurMon = 0;
           fPercentageLastMon = 0;
 
-          iTotalCycles = 0;
-          iLastMonthCount = 0; // Loop counter for the last month loop, to determine when to stop
-          iCurrentMonthCount = 0; // Loop counter for the current month loop, to determine when to stop
-          iCurrentMonthSSCount = 0;
+          iSSCount = 0;
+          iEntriesWalked = 0; // Entries walked so far, to determine when to stop
+          iLastMonthCount = 0; // Entries older than the current month's start
+          iLastMonthSSCount = 0;
 
           // Compute Current pointer for data
           j = m_SSDStatistics.StatisticsDataPointer;// Get the global pointer (points to the most recent data entered)
@@ -267,38 +267,38 @@ namespace WelveNex
           }
 
           // Walks the ring backwards from the newest entry. The percentages are fixed at the
-          // moment the walk count equals each window length. If iCurMonDayNum is 0 (the exact
+          // moment the walk count equals each window length. If iCurMonMinutes is 0 (the exact
           // month start), fPercentageCurMon keeps its initial 0.
           for (int iCount = 0; iCount < 89280; iCount++)
           {
-            iLastMonthCount++;
+            iEntriesWalked++;
 
             if (m_SSDStatistics.m_arrData[j] == 1)
             {
-              iTotalCycles++;
+              iSSCount++;
             }
 
-            if (iLastMonthCount == iCurFiveMinuteNum)
+            if (iEntriesWalked == iMinutesIn24Hours)
             {
               // Covers the newest 1440 entries, which is the last 24 hours.
-              fTotalSSPercentage = (float)((double)(iTotalCycles / (double)iLastMonthCount) * (double)(100));
+              fPercentageLast24 = (float)(iSSCount / (double)iEntriesWalked * 100);
             }
             // For showing Current Month
-            if (iLastMonthCount == iCurMonDayNum)
+            if (iEntriesWalked == iCurMonMinutes)
             {
-              fPercentageCurMon = (float)((double)iTotalCycles / (double)iLastMonthCount * (double)(100));
+              fPercentageCurMon = (float)((double)iSSCount / iEntriesWalked * 100);
             }
             // Entries older than the current month's start belong to last month. On the 10th at
-            // 00:00 in a month after a 30-day month, iCurMonDayNum = 9 × 1440 = 12960 and
-            // iLastMonDayNum = 39 × 1440 = 56160. Last month's figure therefore covers 43200
+            // 00:00 in a month after a 30-day month, iCurMonMinutes = 9 × 1440 = 12960 and
+            // iLastMonMinutes = 39 × 1440 = 56160. Last month's figure therefore covers 43200
             // minutes.
-            if (iLastMonthCount > iCurMonDayNum)
+            if (iEntriesWalked > iCurMonMinutes)
             {
-              iCurrentMonthCount++;
-              if (m_SSDStatistics.m_arrData[j] == 1) iCurrentMonthSSCount++;
-              if (iLastMonthCount == iLastMonDayNum)
+              iLastMonthCount++;
+              if (m_SSDStatistics.m_arrData[j] == 1) iLastMonthSSCount++;
+              if (iEntriesWalked == iLastMonMinutes)
               {
-                fPercentageLastMon = (float)((double)iCurrentMonthSSCount / (double)iCurrentMonthCount * (double)(100));
+                fPercentageLastMon = (float)((double)iLastMonthSSCount / iLastMonthCount * 100);
                 break;
               }
             }
@@ -315,7 +315,7 @@ namespace WelveNex
           {
             // An error of each write is both logged and queued as a message, and strTemp is
             // cleared so the finally block does not log it again.
-            strTemp = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigPcntSSLast24", ref fTotalSSPercentage, out errorCode);
+            strTemp = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigPcntSSLast24", ref fPercentageLast24, out errorCode);
             if (strTemp != "")
             {
               if (errorCode != 0) strTemp += "\r\n" + AOLLocalization.Properties.Resources.ErrorCode + " " + errorCode;
@@ -351,7 +351,7 @@ namespace WelveNex
           }
 
           // arrRes needs at least four elements. Index 0 is left unchanged.
-          arrRes[1] = fTotalSSPercentage;
+          arrRes[1] = fPercentageLast24;
           arrRes[2] = fPercentageCurMon;
           arrRes[3] = fPercentageLastMon;
 
@@ -395,7 +395,7 @@ namespace WelveNex
           // Runs after the save, so the file written above holds the timestamp from the previous
           // call. On the first call after loading, this is also the only place where the timestamp
           // is set.
-          m_SSDStatistics.TimeOfLastUpdateStatisticsCall = dInterval;
+          m_SSDStatistics.TimeOfLastUpdateStatisticsCall = dNow;
         }
         catch (Exception Ex)
         {
@@ -429,7 +429,7 @@ namespace WelveNex
     public static string GetVarNameByID(Int32 iVID)
     {
       string strRes = "";
-      string oVar = "";
+      string sVarName = "";
 
       // Returns an empty string for an unknown ID. Any exception is rethrown with the routine name
       // appended.
@@ -438,7 +438,7 @@ namespace WelveNex
         string strKey = iVID.ToString();
         if (m_dicVIDVar.ContainsKey(strKey) == true)
         {
-          oVar = m_dicVIDVar[strKey].NameWORoot;
+          sVarName = m_dicVIDVar[strKey].NameWORoot;
         }
       }
       catch (Exception Ex)
@@ -452,7 +452,7 @@ namespace WelveNex
         throw new System.Exception(strRes);
       }
 
-      return oVar;
+      return sVarName;
     }
 
 

@@ -68,16 +68,14 @@ namespace WelveNex
                         ref m_SSDWR_SL_Failed, ref m_SSDWR_RL_Failed, out iStat);
                     if (sMsgID != "") goto FIN;
                 }
-                string sTID;
                 TagInSsd tagInSsd;
                 TagCVTB tagCVTB;
                 short xInitStatus;
 
                 int iTID;
 
-                foreach (string sTID_loopVariable in AppContentBase.m_lstTIDOfTagInSsd)
+                foreach (string sTID in AppContentBase.m_lstTIDOfTagInSsd)
                 {
-                    sTID = sTID_loopVariable;
                     tagInSsd = AppContentBase.m_dicTIDTagInSsd[sTID];
                     iTID = tagInSsd.TID;
 
@@ -363,7 +361,7 @@ namespace WelveNex
         public static string SSDFlush()
         {
             string status = "";
-            int iWriteSuppressionFlag = 0;
+            int iStat = 0;
             float xSig = 0;
             float xSigResolve = 0;
             float xSigForce = 0;
@@ -375,10 +373,10 @@ namespace WelveNex
                 m_ResolvingSSD = false;
                 if (status != "") goto FIN;
 
-                GetWriteSuppressFlag(out iWriteSuppressionFlag);
+                GetWriteSuppressFlag(out iStat);
                 // A nonzero code from the suppress check ends the flush with an empty status, so
                 // nothing is reset and the caller sees no error.
-                if (iWriteSuppressionFlag != 0) goto FIN;
+                if (iStat != 0) goto FIN;
 
                 xSig = 0;
                 // The steady-state flags are zeroed before they are written out, so the signals
@@ -389,39 +387,39 @@ namespace WelveNex
 
                 // Each signal write stops the flush at the first failure; later signals and the
                 // buffer resets are then not done.
-                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigInitSS", ref xSig, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigInitSS", ref xSig, out iStat)))
                 {
-                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigInitSS" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
-                        + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
+                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigInitSS" + ((iStat == 0) ? "" : ".  "
+                        + StringTable.ErrorCode + " " + iStat.ToString());
                     goto FIN;
                 }
 
-                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigResolveSS", ref xSigResolve, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigResolveSS", ref xSigResolve, out iStat)))
                 {
-                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigResolveSS" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
-                        + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
+                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigResolveSS" + ((iStat == 0) ? "" : ".  "
+                        + StringTable.ErrorCode + " " + iStat.ToString());
                     goto FIN;
                 }
 
-                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigForceSS", ref xSigForce, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigForceSS", ref xSigForce, out iStat)))
                 {
-                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigForceSS" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
-                        + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
+                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigForceSS" + ((iStat == 0) ? "" : ".  "
+                        + StringTable.ErrorCode + " " + iStat.ToString());
                     goto FIN;
                 }
 
-                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigSSDetect", ref AppContentBase.m_SteadyState, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigSSDetect", ref AppContentBase.m_SteadyState, out iStat)))
                 {
-                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigSSDetect" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
-                        + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
+                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigSSDetect" + ((iStat == 0) ? "" : ".  "
+                        + StringTable.ErrorCode + " " + iStat.ToString());
                     goto FIN;
                 }
 
            
-                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigRmpSSDetect", ref AppContentBase.m_RampSS, out iWriteSuppressionFlag)))
+                if (!string.IsNullOrEmpty(status = ApoSigIO(AOLConstants.AOLSigWriteIO, "SigRmpSSDetect", ref AppContentBase.m_RampSS, out iStat)))
                 {
-                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigRmpSSDetect" + ((iWriteSuppressionFlag == 0) ? "" : ".  "
-                        + StringTable.ErrorCode + " " + iWriteSuppressionFlag.ToString());
+                    status = status + "\r\n" + StringTable.ERRORInitializingSignal + " SigRmpSSDetect" + ((iStat == 0) ? "" : ".  "
+                        + StringTable.ErrorCode + " " + iStat.ToString());
                     goto FIN;
                 }
 
@@ -442,7 +440,7 @@ namespace WelveNex
                 }
 
                 // The status of writing the list is what the flush returns.
-                status = WriteOutSSDList(out iWriteSuppressionFlag);
+                status = WriteOutSSDList(out iStat);
             }
             catch (Exception ex)
             {
@@ -493,13 +491,11 @@ namespace WelveNex
                 if (sMsgID.Length > 0) goto FIN;
 
                 ModelRT xModel;
-                string sModelName;                
-                foreach (DataRow rsModelId in rsModelID.Rows)
+                foreach (DataRow rsModel in rsModelID.Rows)
                 {                   
                     xModel = new ModelRT();                                       
-                    sModelName = rsModelId["ModelName"].ToString();                                        
-                    xModel.Name = sModelName;
-                    xModel.MID = (int)rsModelId["MID"];
+                    xModel.Name = rsModel["ModelName"].ToString();
+                    xModel.MID = (int)rsModel["MID"];
                    
                     // A signal name in SigTIDMIDs that the model does not know aborts the whole
                     // load; models added before it stay in the dictionary.
@@ -507,9 +503,9 @@ namespace WelveNex
                     if (sMsgID != "")
                         goto FIN;
 
-                    xModel.RunModelInRTOMode = (bool)rsModelId["RunModelInRTOMode"];
+                    xModel.RunModelInRTOMode = (bool)rsModel["RunModelInRTOMode"];
 
-                    xModel.APRunType = (APlusRunType)(short)rsModelId["ApRunType"];
+                    xModel.APRunType = (APlusRunType)(short)rsModel["ApRunType"];
                     // An InFC_Writeback_Off model that is an A+ model always runs in RTO mode,
                     // whatever the column says.
                     if (xModel.APRunType == APlusRunType.InFC_Writeback_Off)
@@ -520,7 +516,7 @@ namespace WelveNex
                         }
                     }
 
-                    xModel.InitTimeOut = (float)rsModelId["InitTimeOut"];
+                    xModel.InitTimeOut = (float)rsModel["InitTimeOut"];
                     // A duplicate MID makes Add throw, which ends the load in the catch.
                     m_dicMIDModelRT.Add(xModel.MID, xModel);
                     xModel = null;
