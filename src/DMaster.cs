@@ -1097,7 +1097,7 @@ namespace WelveNex
 
         public String GetTagNameValQualForProjectExport(String sPw, out String sFileContent)//used by "Save Small for production"
         {
-            return CVTable.DumpTagValsToFile(sPw, "*", (Int16)0, false, false, true, out sFileContent);
+            return CVTable.DumpTagValsToFile(sPw, "*", 0, false, false, true, out sFileContent);
         }//GetTagNameValQualForProjectExport
 
         public String ProcessValues(Int16 iAct, string CliPCName, Boolean bOverride, out Boolean bFileExist, out String sFileContent)

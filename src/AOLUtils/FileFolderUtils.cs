@@ -57,10 +57,10 @@ namespace AOLUtils
             }
             return sMsg;
         }
-        public static string FileTo2Arrays(string sContent, bool bFlag, out int iCount, out string[] arrTIDs, out string[] arrValues)
+        public static string FileTo2Arrays(string sContent, bool bTrim, out int iCount, out string[] arrTIDs, out string[] arrValues)
         {
             // Each non-blank line is "TID or name;value[;more fields]"; the first two fields go to
-            // the arrays. bFlag true trims blanks around the fields.
+            // the arrays. bTrim true trims blanks around the fields.
             List<string> lstTID = new List<string>();
             List<string> lstValue = new List<string>();
             string[] arrField;
@@ -72,8 +72,8 @@ namespace AOLUtils
                     continue;
                 }
                 arrField = sLine.Split(new string[] { AOLConstants.StringSemicolon }, StringSplitOptions.None);
-                lstTID.Add(bFlag ? arrField[0].Trim() : arrField[0]);
-                lstValue.Add(arrField.Length < 2 ? "" : (bFlag ? arrField[1].Trim() : arrField[1]));
+                lstTID.Add(bTrim ? arrField[0].Trim() : arrField[0]);
+                lstValue.Add(arrField.Length < 2 ? "" : (bTrim ? arrField[1].Trim() : arrField[1]));
             }
             iCount = lstTID.Count;
             arrTIDs = lstTID.ToArray();

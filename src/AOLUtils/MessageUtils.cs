@@ -96,8 +96,8 @@ namespace AOLUtils
             }
         }
 
-        // Returns the queued messages, oldest first, and empties the queue; head = their count.
-        public static string GetAllMessagesForDataServerUI(out string[] arrLine, out int head)
+        // Returns the queued messages, oldest first, and empties the queue; iCount = their count.
+        public static string GetAllMessagesForDataServerUI(out string[] arrLine, out int iCount)
         {
             lock (m_arrUIMessage)
             {
@@ -106,7 +106,7 @@ namespace AOLUtils
                 {
                     arrLine[i] = m_arrUIMessage[(m_UIMessageNext - m_UIMessageCount + i + m_MaxUIMessages) % m_MaxUIMessages];
                 }
-                head = m_UIMessageCount;
+                iCount = m_UIMessageCount;
                 m_UIMessageCount = 0;
             }
             return "";

@@ -223,15 +223,15 @@ namespace AOLUtils
             return AddRoutine(sMsg, MethodBase.GetCurrentMethod());
         }
 
-        // Writes the content to sTN in the work folder, then bulk-inserts that file.
-        public static string AddNewRsFromContentStringViaCN(SqlConnection cn, string sWorkDir, string sFieldTerminator, string sSchema, string sTN, string sContent, string sSQLDest, string sSQLSource)
+        // Writes the content to sTxtFileName in the work folder, then bulk-inserts that file.
+        public static string AddNewRsFromContentStringViaCN(SqlConnection cn, string sWorkDir, string sFieldTerminator, string sSchema, string sTxtFileName, string sContent, string sSQLDest, string sSQLSource)
         {
             string sMsg = "";
             try
             {
                 Directory.CreateDirectory(sWorkDir);
-                File.WriteAllText(Path.Combine(sWorkDir, sTN), sContent);
-                sMsg = AddNewRsFromTextFileViaCN(cn, sWorkDir, sFieldTerminator, sSchema, sTN, sSQLDest, sSQLSource);
+                File.WriteAllText(Path.Combine(sWorkDir, sTxtFileName), sContent);
+                sMsg = AddNewRsFromTextFileViaCN(cn, sWorkDir, sFieldTerminator, sSchema, sTxtFileName, sSQLDest, sSQLSource);
             }
             catch (Exception ex)
             {
